@@ -1,0 +1,31 @@
+using System;
+using SynapseGaming.LightingSystem.Core;
+using SynapseGaming.LightingSystem.Editor;
+using SynapseGaming.LightingSystem.SceneManagement;
+using Microsoft.Xna.Framework.Content;
+using Indiefreaks.Xna.Core;
+using Indiefreaks.Xna.Input;
+
+namespace PastRoller.SceneEntities
+{
+    [Serializable]
+    [EditorCreatedObject]
+    public class EndExpandMarker : EndMarker
+    {
+        public EndExpandMarker()
+          : base()
+        {
+            PerfectPoints = 100;
+            AlmostPoints = 50;
+            // Wider margin than the 100/50 points alone suggest; the timing window is 0.75.
+            Margin = .75f;
+            _markerParticleTrigger.ParticleSystemIndex = 2;
+        }
+
+        public override Button GetInputButton()
+        {
+            return GameApplication.PlayerInput.Buttons.B;
+        }
+
+    }
+}

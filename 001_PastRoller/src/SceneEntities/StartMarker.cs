@@ -1,0 +1,140 @@
+using System;
+using SynapseGaming.LightingSystem.Core;
+using SynapseGaming.LightingSystem.Editor;
+using SynapseGaming.LightingSystem.Rendering;
+using PastRoller;
+
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using Indiefreaks.Xna.Core;
+using Indiefreaks.Xna.Effects;
+using Indiefreaks.Xna.UX;
+using Indiefreaks.Xna.Input;
+using PastRoller.SceneEntities;
+
+namespace PastRoller.SceneEntities
+{
+	/// <summary>
+	/// Base for markers the player must hold a button through; holding keeps the streak and earns
+	/// PointsPerSecond while OnTrail stays true.
+	/// </summary>
+	[Serializable]
+	public abstract class StartMarker : Marker
+	{
+        public StartMarker () { }
+
+        public int PointsPerSecond                  
+        { 
+            get;
+            protected set;
+        }
+
+        public override void RenderCustomPass(ISceneState scenestate)
+        {
+            PlayGameState gameState = (PlayGameState)Application.GameState;
+
+            // If the player is in game
+            if (gameState.Player.Enabled)
+            {
+                // and we didn't try this marker before
+                if (State == MarkerState.WAITING)
+                {
+                    // fetch the player ball
+                    PlayerBall playerBall = gameState.PlayerBall;
+                    
+					//Get the input button
+					Button currentButton  = GetInputButton();
+					
+					// The hit test only runs while the button is held, so a ball crossing with the
+					// button up can still fail the marker below.
+					if(currentButton.IsDown)
+					{
+						if (WorldBoundingBox.Intersects(playerBall.WorldBoundingSphere))
+						{
+							CompleteMarker(playerBall.World.Translation);
+							// Returning here skips the death-zone check, so a marker is never
+							// completed and failed in the same pass.
+							return;
+						}
+					}
+
+                    // The marker fails once the ball is DeathZoneOffset past its centre on X while
+                    // it is still WAITING.
+                    if (WorldBoundingSphere.Center.X <= playerBall.World.Translation.X - playerBall.DeathZoneOffset)
+                        FailMarker();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The WAITING check makes a second call a no-op, so points and successes are counted once
+        /// per marker.
+        /// </summary>
+        public override void CompleteMarker(Vector3 position)
+        {
+            // if we didn't try this marker before
+            if (State == MarkerState.WAITING)
+            {
+                PlayGameState gameState = (PlayGameState)Application.GameState;
+
+                UpdateState(position);
+                int pointsEarned = ComputePoints();
+                // This assignment replaces any LivePoints left from an earlier streak rather than
+                // adding to them.
+                gameState.Player.LivePoints = pointsEarned;
+
+                gameState.Player.AddSucess();
+
+                BlinkMarker(0.05f);
+                TerminateParticles();
+
+                gameState.ActivateFeed(State);
+
+
+                // if we successfully complete the start marker, the ball should be within its pivot pipe
+                gameState.Player.OnTrail = true;
+            }
+        }
+
+        /// <summary>
+        /// Truncates toward zero, so short frames can earn nothing: 50 points per second over 0.016
+        /// s is 0.8, which becomes 0.
+        /// </summary>
+        public int ComputeLivePoints(float duration)
+        {
+            float livePoints = 0.0f;
+            livePoints = PointsPerSecond * (float)duration;
+
+            return (int)livePoints;
+        }
+
+        public override void Update(GameTime gametime)
+        {
+            base.Update(gametime);
+
+            PlayGameState gameState = (PlayGameState)Application.GameState;
+
+            // As long as the player is in game and has been correctly activated
+            if (gameState.Player.Enabled && gameState.Player.OnTrail)
+            {
+				Button currentButton  = GetInputButton();
+				
+                // On release the streak ends, but points for this same frame are still added
+                // below, so LivePoints can be non-zero right after a reset.
+                if (currentButton.IsReleased)
+                {
+                    gameState.Player.OnTrail = false;
+                    gameState.Player.LivePoints = 0;
+
+					gameState.Player.ResetSucess();
+                }
+
+                // Runs on every marker instance that is updated, so each one adds its own share
+                // per frame while OnTrail is true.
+                int pointsEarned = ComputeLivePoints((float)gametime.ElapsedGameTime.TotalSeconds);
+                gameState.Player.LivePoints += pointsEarned;
+            }
+        }
+	}
+}

@@ -1,0 +1,39 @@
+using System;
+using Indiefreaks.Xna.Core;
+using Indiefreaks.Xna.Core.Controllers;
+using PastRoller.User_Interface;
+using PastRoller.SceneEntities;
+using PastRollerSharedContent.Scenes;
+using Indiefreaks.Xna.Particles;
+using Indiefreaks.Xna.Rendering.Particles;
+using Microsoft.Xna.Framework;
+using SynapseGaming.LightingSystem.Core;
+using SynapseGaming.LightingSystem.Rendering;
+using SynapseGaming.LightingSystem.Editor;
+using ProjectMercury;
+using Indiefreaks.Xna.Rendering.Sound;
+using Indiefreaks.Xna.Rendering.User_Interface;
+
+namespace PastRoller.SceneEntities
+{
+	[Serializable]
+	[EditorCreatedObject]
+	public class StartShrinkMarker : StartMarker
+	{
+		/// <summary>
+		/// The shrink marker scores 100 for a perfect press and 50 for an almost press, within a
+		/// 0.75 margin. It also awards 50 points per second while held. It uses particle system 3
+		/// and the X button.
+		/// </summary>
+		public StartShrinkMarker()
+		{
+			PerfectPoints = 100;
+			AlmostPoints = 50;
+			Margin = 0.75f;
+			PointsPerSecond = 50;
+			_markerParticleTrigger.ParticleSystemIndex = 3;
+		}
+
+		public override Indiefreaks.Xna.Input.Button GetInputButton() { return GameApplication.PlayerInput.Buttons.X; }
+	}
+}
