@@ -6,15 +6,9 @@ using Indiefreaks.Xna.Sessions;
 using Indiefreaks.Xna.Rendering;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Media;
-using PastRoller.Cameras;
 using PastRoller.Layers;
 using PastRoller.Managers;
 using SynapseGaming.LightingSystem.Core;
-using PastRoller.Elements;
-using PastRoller.Elements.Players;
-using PastRoller.Elements.Platforms;
-using PastRoller.Statistics;
-using PastRoller.Elements.InanimateObject;
 using LannoRix.Utils;
 
 
@@ -47,6 +41,7 @@ namespace PastRoller
         public float SpeedUp { get; protected set; }
         public int Level { get; protected set; }
         public bool GameStarted { get; protected set; }
+        public GameApplication GameApplication { get { return (GameApplication)Application; } }
         #endregion
 
         /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using Indiefreaks.Xna.Core;
-using Indiefreaks.Xna.ComponentModel;
 using SynapseGaming.LightingSystem.Core;
 using Microsoft.Xna.Framework;
 using Indiefreaks.Xna.Sessions.Local;
@@ -365,16 +364,15 @@ namespace PastRoller
             if (PlayerInput != null)
             {
                 // Both motors at half strength for 200 ms.
-                PlayerInput.AddVibration(new Vibration(Vibration.Motor.Left, 0.5f, 200));
-                PlayerInput.AddVibration(new Vibration(Vibration.Motor.Right, 0.5f, 200));
+                PlayerInput.AddVibration(new Vibration(Vibration.Motor.LeftMotor, 0.5f, 200));
+                PlayerInput.AddVibration(new Vibration(Vibration.Motor.RightMotor, 0.5f, 200));
             }
         }
 
         public void LoadBackup()
         {
-            // Config is loaded only when a game save file exists, so with no save both keep their
-            // defaults.
-            if (Storage.SharedDevice.FileExists("SaveGame", "SaveGame.sav"))
+            // Loaded when either save file exists; with neither, both keep their defaults.
+            if (Storage.SharedDevice.FileExists("SaveGame", "SaveGame.sav") || Storage.SharedDevice.FileExists(SaveConfig.SaveConfigContainerName, SaveConfig.SaveConfigFileName))
             {
                 SaveGame.Load();
                 SaveConfig.Load();

@@ -18,7 +18,6 @@ using Indiefreaks.Xna.Sessions;
 using SynapseGaming.LightingSystem.Core;
 using LannoRix.Utils;
 using PastRoller.SceneEntities;
-using PastRoller.Script;
 using Indiefreaks.Xna.Rendering.Particles;
 using PastRoller.Layers;
 using SynapseGaming.LightingSystem.Rendering;
@@ -61,7 +60,7 @@ namespace PastRoller
 
             // Any controller disconnect pauses the level; ResetEvents removes this handler on
             // dispose.
-            this.GameApplication.PlayerInput.Disconnected += OnDisconection;
+            GameApplication.PlayerInput.Disconnected += OnDisconection;
         }
 
         #endregion
@@ -110,7 +109,7 @@ namespace PastRoller
         private void ResetEvents()
         {
             // Disconnection
-            this.GameApplication.PlayerInput.Disconnected -= this.OnDisconection;
+            GameApplication.PlayerInput.Disconnected -= this.OnDisconection;
 
             // Sessions
             if (SessionManager.CurrentSession != null)
@@ -265,16 +264,16 @@ namespace PastRoller
                 this.IsLoadingComplete)
             {
                 // we check to see if we want to show the pause menu.
-                if (this.GameStarted && (this.GameApplication.PlayerInput.Buttons.Back.IsPressed || this.GameApplication.PlayerInput.Buttons.Start.IsPressed))
+                if (this.GameStarted && (GameApplication.PlayerInput.Buttons.Back.IsPressed || GameApplication.PlayerInput.Buttons.Start.IsPressed))
                 {
                     // Back or Start toggles pause, so the same button both opens and closes the
                     // menu.
-                    if (this.GameApplication.IsPaused)
+                    if (GameApplication.IsPaused)
                         this.HidePauseMenu();
                     else
                         this.ShowPauseMenu();
                 } // here we handle input reivew. Press A or Start to go forward to the next narration block.
-                else if (!this.GameStarted && (this.GameApplication.PlayerInput.Buttons.A.IsPressed || this.GameApplication.PlayerInput.Buttons.Start.IsPressed))
+                else if (!this.GameStarted && (GameApplication.PlayerInput.Buttons.A.IsPressed || GameApplication.PlayerInput.Buttons.Start.IsPressed))
                 {
                     // Without a started game, A or Start walks the screens in order: level title,
                     // then scoring, then narration.
@@ -311,7 +310,7 @@ namespace PastRoller
                     }
                 }
                 // we check to see if we want to exit through the B button (when the player is success)                
-                else if (!this.GameStarted && this.GameApplication.PlayerInput.Buttons.B.IsPressed && this._hudLayer.NarrationActivated)
+                else if (!this.GameStarted && GameApplication.PlayerInput.Buttons.B.IsPressed && this._hudLayer.NarrationActivated)
                 {
                     this.GameApplication.SoundAndVibrationOnBackButtonClick();
                     this.OnReturnToMainMenu();
@@ -370,7 +369,7 @@ namespace PastRoller
         protected void OnSessionStarted(object sender, EventArgs e)
         {
             // we start the game and resume
-            this.GameApplication.EndPause();
+            GameApplication.EndPause();
 
             // Deactivate unused layers
             this._buttonsLayer.Deactivate();
@@ -484,7 +483,7 @@ namespace PastRoller
 
         protected override void PauseSession()
         {
-            this.GameApplication.BeginPause();
+            GameApplication.BeginPause();
             // The ball must stop too, or it would keep rolling while the game is paused.
             this.Player.Enabled = false;
             this.PlayerBall.IsMoving = false;
@@ -492,7 +491,7 @@ namespace PastRoller
 
         protected override void ResumeSession()
         {
-            this.GameApplication.EndPause();
+            GameApplication.EndPause();
             this.Player.Enabled = true;
             this.PlayerBall.IsMoving = true;
         }
@@ -508,7 +507,7 @@ namespace PastRoller
                 return;
             }
 
-            if (this.GameApplication.IsPaused)
+            if (GameApplication.IsPaused)
             {
                 this._hudLayer.ActivateLevelTitle();
 

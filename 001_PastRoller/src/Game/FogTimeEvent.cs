@@ -2,15 +2,8 @@ namespace PastRoller.Game
 {
     using Indiefreaks.Xna.Core;
     using Indiefreaks.Xna.Rendering.Camera;
-    using Indiefreaks.Xna.World;
     using Indiefreaks.Xna.Logic;
-    using Indiefreaks.Xna.StateManagement;
-    using Indiefreaks.Xna.Rendering.Animation;
-    using Indiefreaks.Xna.ResourceManagement.Schemas;
-    using Indiefreaks.Xna.Physics;
-    using Indiefreaks.Xna.ResourceManagement;
     using Indiefreaks.Xna.Rendering;
-    using PastRoller.PhysicsObjects;
     using PastRoller.SceneEntities;
     using SynapseGaming.LightingSystem.Core;
     using Microsoft.Xna.Framework.Content;

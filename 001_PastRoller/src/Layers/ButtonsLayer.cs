@@ -95,7 +95,7 @@ namespace PastRoller.Layers
         /// texts must hold at least four entries in A, B, X, Y order, even for hidden buttons; a
         /// shorter array throws IndexOutOfRangeException.
         /// </summary>
-        public void Activate(ScreenButton buttons, string[] texts)
+        public void Activate(ScreenButton buttons, params string[] texts)
         {
             IsVisible = true;
 

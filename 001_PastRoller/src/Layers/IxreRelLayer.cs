@@ -7,7 +7,6 @@ using Indiefreaks.Xna.Rendering;
 using Indiefreaks.Xna.Rendering.Gui;
 using Microsoft.Xna.Framework.Content;
 using SynapseGaming.LightingSystem.Rendering;
-using Indiefreaks.Xna.Rendering.Video;
 using Indiefreaks.Xna.Input;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;

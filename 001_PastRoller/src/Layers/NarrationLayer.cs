@@ -4,15 +4,12 @@ using System.Linq;
 using Indiefreaks.Xna.Core;
 using Indiefreaks.Xna.Rendering;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Consoles;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Indiefreaks.Xna.InputSystem;
 using PastRollerSharedContent;
 using System.Text.RegularExpressions;
 using PastRoller.Game;
-using PastRoller.Game.Herostack;
 
 namespace PastRoller.Layers
 {

@@ -5,7 +5,6 @@ namespace PastRoller.SceneEntities
     using SynapseGaming.LightingSystem.Components;
     using SynapseGaming.LightingSystem.Core;
     using SynapseGaming.LightingSystem.Editor;
-    using SynapseGaming.LightingSystem.Lights;
     using SynapseGaming.LightingSystem.Rendering;
     using SynapseGaming.LightingSystem.Serialization;
     using System;

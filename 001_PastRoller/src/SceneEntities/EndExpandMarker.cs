@@ -1,7 +1,6 @@
 using System;
 using SynapseGaming.LightingSystem.Core;
 using SynapseGaming.LightingSystem.Editor;
-using SynapseGaming.LightingSystem.SceneManagement;
 using Microsoft.Xna.Framework.Content;
 using Indiefreaks.Xna.Core;
 using Indiefreaks.Xna.Input;

@@ -1,18 +1,12 @@
 using System;
 using Indiefreaks.Xna.Core;
-using PastRoller.User_Interface;
 using PastRoller.SceneEntities;
-using PastRollerSharedContent.Scenes;
-using Indiefreaks.Xna.Particles;
 using Indiefreaks.Xna.Rendering.Particles;
 using Microsoft.Xna.Framework;
 using SynapseGaming.LightingSystem.Core;
 using SynapseGaming.LightingSystem.Rendering;
 using SynapseGaming.LightingSystem.Editor;
 using ProjectMercury;
-using Indiefreaks.Xna.Core.Controllers;
-using Indiefreaks.Xna.Rendering.Sound;
-using Indiefreaks.Xna.Rendering.User_Interface;
 
 namespace PastRoller.SceneEntities
 {

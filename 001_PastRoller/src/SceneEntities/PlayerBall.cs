@@ -2,22 +2,16 @@ using System;
 using Indiefreaks.Xna.Core;
 using Indiefreaks.Xna.Rendering.Camera;
 using Indiefreaks.Xna.Rendering.Particles;
-using Indiefreaks.Xna.Rendering.Sound;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using PastRoller.Managers;
-using PastRoller.Scenes;
 using ProjectMercury;
 using ProjectMercury.Emitters;
+using Range = ProjectMercury.Range;
 using SynapseGaming.LightingSystem.Core;
-using SynapseGaming.LightingSystem.Lights;
 using SynapseGaming.LightingSystem.Rendering;
-using PastRollerSharedContent.Scenes;
-using Indiefreaks.Xna.Rendering.User_Interface;
-using Indiefreaks.Xna.Core.Controllers;
-using PastRoller.User_Interface;
 
 
 namespace PastRoller.SceneEntities

@@ -8,8 +8,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Indiefreaks.Xna.Core;
-using Indiefreaks.Xna.Effects;
-using Indiefreaks.Xna.UX;
 using Indiefreaks.Xna.Input;
 using PastRoller.SceneEntities;
 
@@ -38,7 +36,7 @@ namespace PastRoller.SceneEntities
             if (gameState.Player.Enabled)
             {
                 // and we didn't try this marker before
-                if (State == MarkerState.WAITING)
+                if (State == MarkerState.None)
                 {
                     // fetch the player ball
                     PlayerBall playerBall = gameState.PlayerBall;
@@ -74,7 +72,7 @@ namespace PastRoller.SceneEntities
         public override void CompleteMarker(Vector3 position)
         {
             // if we didn't try this marker before
-            if (State == MarkerState.WAITING)
+            if (State == MarkerState.None)
             {
                 PlayGameState gameState = (PlayGameState)Application.GameState;
 

@@ -1,7 +1,6 @@
 namespace PastRoller.UI
 {
     using Indiefreaks.Xna.Core;
-    using Indiefreaks.Xna.Input;
     using Indiefreaks.Xna.Rendering.Gui;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Content;

@@ -148,7 +148,7 @@ namespace PastRoller.UI
             // The exit delay matches the 0.5 second fade so the screen is already black when the
             // game closes; changing one without the other either cuts the fade short or leaves a
             // black pause.
-            Timer.Create(0.5f, false, delegate { ((Game)Application.Instance).Exit(); });
+            Timer.Create(0.5f, false, delegate { ((Microsoft.Xna.Framework.Game)Application.Instance).Exit(); });
         }
 
         private void OnStoryMenuItemClicked(object sender, EventArgs e) { if (StoryClicked != null) StoryClicked(this, EventArgs.Empty); }

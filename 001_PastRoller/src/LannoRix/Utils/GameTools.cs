@@ -5,6 +5,10 @@ namespace LannoRix.Utils
 {
     class GameTools
     {
+        public const float Scale = 1f;
+        public const float CenterX = GameConfig.ScreenWidth / 2f;
+        public const float CenterY = GameConfig.ScreenHeight / 2f;
+
         /// <summary>
         /// Accepts only 0 to 6: 1 to 4 map to numbered levels, 0, 5 and 6 to the named scenes, and
         /// anything else throws.
