@@ -58,7 +58,7 @@ namespace PastRoller.SceneEntities
 					}
 
                     // The marker fails once the ball is DeathZoneOffset past its centre on X while
-                    // it is still WAITING.
+                    // it is still pending (None).
                     if (WorldBoundingSphere.Center.X <= playerBall.World.Translation.X - playerBall.DeathZoneOffset)
                         FailMarker();
                 }
@@ -66,7 +66,7 @@ namespace PastRoller.SceneEntities
         }
 
         /// <summary>
-        /// The WAITING check makes a second call a no-op, so points and successes are counted once
+        /// The pending (None) check makes a second call a no-op, so points and successes are counted once
         /// per marker.
         /// </summary>
         public override void CompleteMarker(Vector3 position)
