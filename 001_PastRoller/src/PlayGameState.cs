@@ -310,7 +310,7 @@ namespace PastRoller
                     }
                 }
                 // we check to see if we want to exit through the B button (when the player is success)                
-                else if (!this.GameStarted && GameApplication.PlayerInput.Buttons.B.IsPressed && this._hudLayer.NarrationActivated)
+                else if (!this.GameStarted && (GameApplication.PlayerInput.Buttons.B.IsPressed || GameApplication.PlayerInput.Buttons.Back.IsPressed) && this._hudLayer.NarrationActivated)
                 {
                     this.GameApplication.SoundAndVibrationOnBackButtonClick();
                     this.OnReturnToMainMenu();

@@ -101,13 +101,19 @@ namespace PastRoller.Tests
             {
                 var fonts = new Dictionary<string, SpriteFont> { { "default", content.Load<SpriteFont>("Fonts/Font") }, { "b", content.Load<SpriteFont>("Fonts/FontBold") } };
                 device.SetRenderTarget(target);
-                device.Clear(Color.Transparent);
-                batch.Begin();
-                NarrationLayer.DrawTextLine(batch, fonts["default"], "[color:#FF0000][b]MM[/b][/color]", Vector2.Zero, Color.White, fonts, 1f);
+                try
+                {
+                    device.Clear(Color.Transparent);
+                    batch.Begin();
+                    NarrationLayer.DrawTextLine(batch, fonts["default"], "[color:#FF0000][b]MM[/b][/color]", Vector2.Zero, Color.White, fonts, 1f);
+                    batch.End();
+                }
+                finally
+                {
+                    device.SetRenderTarget(null);
+                }
                 Assert.Equal("Malformed text", Assert.Throws<Exception>(() => NarrationLayer.DrawTextLine(batch, fonts["default"], "A [b]OPEN", Vector2.Zero, Color.White, fonts, 1f)).Message);
                 Assert.Equal("Malformed text", Assert.Throws<Exception>(() => NarrationLayer.DrawTextLine(batch, fonts["default"], "A [color:#FF0000]OPEN", Vector2.Zero, Color.White, fonts, 1f)).Message);
-                batch.End();
-                device.SetRenderTarget(null);
                 var pixels = new Color[64 * 32];
                 target.GetData(pixels);
                 Assert.Contains(pixels, pixel => pixel.R > 128 && pixel.G == 0 && pixel.B == 0);

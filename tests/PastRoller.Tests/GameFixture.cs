@@ -47,6 +47,8 @@ namespace PastRoller.Tests
         public void Dispose()
         {
             Game.Dispose();
+            if (Directory.Exists(DataHome))
+                Directory.Delete(DataHome, true);
         }
 
         /// <summary>Plays frames of game time.</summary>
