@@ -21,6 +21,7 @@ namespace PastRoller.Tests
             var elapsed = TimeSpan.FromSeconds(seconds);
             _total += elapsed;
             var gameTime = new GameTime(_total, elapsed);
+            FrameworkDispatcher.Update();
             Update(gameTime);
             Draw(gameTime);
         }

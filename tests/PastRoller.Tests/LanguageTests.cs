@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -20,10 +21,13 @@ namespace PastRoller.Tests
         [DllImport("libc")] private static extern int unsetenv(string name);
         [DllImport("libc")] private static extern IntPtr getenv(string name);
 
+        // Never disposed nor finalized: disposing a game shuts down the audio all games share, and its
+        // window's finalizer would call SDL from the finalizer thread.
+        private static readonly List<GameApplication> Started = new List<GameApplication>();
+
         /// <summary>
         /// Builds another game as the program does at its start, which reads the locale into the
-        /// game's statics, without running it; the running game's own statics are put back. It is
-        /// not disposed: disposing a game shuts down the audio every game shares.
+        /// game's statics, without running it; the running game's own statics are put back.
         /// </summary>
         private static void StartWithLocale(CultureInfo culture, string lcAll)
         {
@@ -33,7 +37,7 @@ namespace PastRoller.Tests
             var game = current.GetValue(null);
             CultureInfo.CurrentCulture = culture;
             if (lcAll == null) unsetenv("LC_ALL"); else setenv("LC_ALL", lcAll, 1);
-            GC.SuppressFinalize(new GameApplication());
+            Started.Add(new GameApplication());
             for (int i = 0; i < statics.Count; i++) statics[i].SetValue(null, kept[i]);
             current.SetValue(null, game);
         }

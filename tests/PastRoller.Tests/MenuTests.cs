@@ -40,7 +40,7 @@ namespace PastRoller.Tests
         public static bool Open(Screen s) => s.IsVisible && s.HasFocus;
     }
 
-    /// <summary>Starts each test on fresh saves with the player signed in, and puts them back after.</summary>
+    /// <summary>Starts each test with a signed-in player on fresh saves, and leaves fresh saves behind.</summary>
     public abstract class MenuTestBase : IDisposable
     {
         protected static readonly string SaveDir = Path.Combine(GameFixture.DataHome, "LannoRix");
@@ -69,11 +69,9 @@ namespace PastRoller.Tests
         /// <summary>
         /// Timers and interpolators outlive their states: a level left before it starts keeps a timer
         /// that throws each second and drops that frame's input. Tests start and end without them.
-        /// Frames skip Game.Tick, so finished sounds are handed back here (else Play throws at the limit).
         /// </summary>
         private static void StopTimers()
         {
-            Microsoft.Xna.Framework.FrameworkDispatcher.Update();
             foreach (var type in new[] { typeof(Timer), typeof(Interpolator) })
                 ((System.Collections.IList)type.GetField("Running", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         }
@@ -369,12 +367,12 @@ namespace PastRoller.Tests
             Assert.True(wait.IsVisible && tip.Text.Length > 0 && !tip.Text.Contains("??"));
             var bar = Seen.Items(wait).OfType<Image>().Last();
             var widths = new List<float>();
-            while (!state.IsLoadingComplete)
+            for (int i = 0; i < 200 && !state.IsLoadingComplete; i++)
             {
                 Game.Frame(0.05f);
                 widths.Add(bar.Scale.X);
             }
-            Assert.Contains(widths, w => w > 0 && w < 1196);
+            Assert.True(widths.Distinct().Count() > 2 && widths.Max() <= 1196, "the progress bar does not grow");
             Assert.Equal(widths.OrderBy(w => w), widths);
             Assert.DoesNotContain(wait, Seen.Screens());
         }
