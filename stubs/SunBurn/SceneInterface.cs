@@ -63,9 +63,9 @@ namespace SynapseGaming.LightingSystem.Core
         public AvatarManager AvatarManager { get { return GetManager<AvatarManager>(); } }
         public PostProcessManager PostProcessManager { get { return GetManager<PostProcessManager>(); } }
 
+        // No default object manager: the game always brings its own (CustomObjectManager2).
         public void CreateDefaultManagers(RenderingSystemType renderingSystemType, bool createEditor)
         {
-            AddManager(new ObjectManager(this));
             AddManager(new AudioManager(this));
             AddManager(new AvatarManager(this));
             AddManager(new PostProcessManager(this));
@@ -205,84 +205,6 @@ namespace SynapseGaming.LightingSystem.Core
         public override void Clear()
         {
             PostProcessors.Clear();
-        }
-    }
-
-    // The simple default object manager: entities are held at once, dynamic ones updated each frame.
-    public class ObjectManager : BaseManager, IObjectManager
-    {
-        private readonly List<SceneEntity> _entities = new List<SceneEntity>();
-
-        public ObjectManager(IManagerServiceProvider sceneInterface) : base(sceneInterface) { }
-
-        public override Type ManagerType { get { return typeof(IObjectManager); } }
-
-        public void Submit(SceneEntity obj)
-        {
-            if (!_entities.Contains(obj))
-            {
-                _entities.Add(obj);
-            }
-            obj.OnSubmittedToManager(this);
-        }
-
-        public void Submit(IScene scene)
-        {
-            foreach (ISceneEntityGroup group in scene.EntityGroups)
-            {
-                foreach (ISceneEntity entity in group.Entities)
-                {
-                    Submit((SceneEntity)entity);
-                }
-            }
-        }
-
-        public void Remove(SceneEntity obj)
-        {
-            _entities.Remove(obj);
-            obj.OnRemovedFromManager(this);
-        }
-
-        public void Remove(IScene scene)
-        {
-            foreach (ISceneEntityGroup group in scene.EntityGroups)
-            {
-                foreach (ISceneEntity entity in group.Entities)
-                {
-                    Remove((SceneEntity)entity);
-                }
-            }
-        }
-
-        public void Move(SceneEntity obj) { }
-
-        public void Update(GameTime gametime)
-        {
-            foreach (SceneEntity entity in _entities.ToList())
-            {
-                if (entity.UpdateType == UpdateType.Dynamic)
-                {
-                    entity.Update(gametime);
-                }
-            }
-        }
-
-        public void FindFast(List<SceneEntity> foundobjects)
-        {
-            foundobjects.AddRange(_entities);
-        }
-
-        public TCastType Find<TCastType>(string name, bool onlysearchdynamicobjects) where TCastType : class
-        {
-            return _entities.FirstOrDefault(e => e.Name == name && (!onlysearchdynamicobjects || e.UpdateType == UpdateType.Dynamic)) as TCastType;
-        }
-
-        public void BeginFrameRendering(ISceneState scenestate) { }
-        public void EndFrameRendering() { }
-
-        public override void Clear()
-        {
-            _entities.Clear();
         }
     }
 
