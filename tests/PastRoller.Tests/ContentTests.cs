@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
+using LannoRix.Utils;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -26,13 +26,6 @@ namespace PastRoller.Tests
         private ContentManager NewContent()
         {
             return new ContentManager(_fixture.Game.Services, _fixture.Game.Content.RootDirectory);
-        }
-
-        // GameTools is internal to the game.
-        private static object Tools(string method, object argument)
-        {
-            return typeof(GameApplication).Assembly.GetType("LannoRix.Utils.GameTools").GetMethod(method)
-                .Invoke(null, BindingFlags.DoNotWrapExceptions, null, new[] { argument }, null);
         }
 
         [Theory]
@@ -133,9 +126,9 @@ namespace PastRoller.Tests
         public void LevelNamesCoverIntroToCreditsOnly()
         {
             Assert.Equal(new[] { "Level_Intro", "Level_1", "Level_4", "Level_Outro", "Level_Credits" },
-                new[] { 0, 1, 4, 5, 6 }.Select(level => Tools("LevelNameFactory", level)));
-            Assert.Throws<Exception>(() => Tools("LevelNameFactory", -1));
-            Assert.Throws<Exception>(() => Tools("LevelNameFactory", 7));
+                new[] { 0, 1, 4, 5, 6 }.Select(level => GameTools.LevelNameFactory(level)));
+            Assert.Throws<Exception>(() => GameTools.LevelNameFactory(-1));
+            Assert.Throws<Exception>(() => GameTools.LevelNameFactory(7));
         }
 
         [Fact]
@@ -143,8 +136,8 @@ namespace PastRoller.Tests
         {
             var texts = Localization.getInstance().languageTexts;
             Assert.Equal(texts["en"].Keys.OrderBy(key => key), texts["fr"].Keys.OrderBy(key => key));
-            Assert.Equal(texts[GameApplication.ISOLanguage]["NONE"], Tools("localize", "NONE"));
-            Assert.Equal("??", Tools("localize", "NO SUCH TEXT"));
+            Assert.Equal(texts[GameApplication.ISOLanguage]["NONE"], GameTools.localize("NONE"));
+            Assert.Equal("??", GameTools.localize("NO SUCH TEXT"));
         }
     }
 }

@@ -62,12 +62,12 @@ namespace PastRoller.Tests
         }
 
         /// <summary>Plays frames until the condition holds; fails after the given game time.</summary>
-        public void PlayUntil(Func<bool> condition, float seconds = 20f)
+        public void PlayUntil(Func<bool> condition, float seconds = 20f, float step = 1f / 60f)
         {
-            for (float t = 0; !condition(); t += 1f / 60f)
+            for (float t = 0; !condition(); t += step)
             {
                 Assert.True(t < seconds, "condition not reached in " + seconds + " s of game time");
-                Game.Frame();
+                Game.Frame(step);
             }
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Indiefreaks.Xna.Core;
 using Indiefreaks.Xna.Rendering.Gui;
 using Indiefreaks.Xna.Sessions;
@@ -25,17 +24,6 @@ namespace PastRoller.Tests
         public const float Y = 3f;
         public const float NoMusic = float.NaN;
 
-        public static T Field<T>(object o, string name)
-        {
-            for (Type t = o.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (f != null)
-                    return (T)f.GetValue(o);
-            }
-            throw new MissingFieldException(name);
-        }
-
         public static T At<T>(float x) where T : SceneEntity, new()
         {
             return new T { World = Matrix.CreateTranslation(x, Y, 0) };
@@ -51,11 +39,7 @@ namespace PastRoller.Tests
         // Frames of 0.1 s where nothing is judged: full-screen menus and overlays draw slowly here.
         public static void WaitUntil(GameFixture f, Func<bool> condition)
         {
-            for (int i = 0; !condition(); i++)
-            {
-                Assert.True(i < 200, "condition not reached in 20 s of game time");
-                f.Game.Frame(0.1f);
-            }
+            f.PlayUntil(condition, 20f, 0.1f);
         }
 
         public static void Wait(GameFixture f, float seconds)
@@ -114,28 +98,28 @@ namespace PastRoller.Tests
 
         public static UI.HUDMenu Hud(PlayGameState state)
         {
-            return Field<UI.HUDMenu>(Field<object>(state, "_hudLayer"), "_hudMenu");
+            return Seen.Get<UI.HUDMenu>(Seen.Get<object>(state, "_hudLayer"), "_hudMenu");
         }
 
         public static int Hearts(PlayGameState state)
         {
-            return Field<Control[]>(Hud(state), "_livesImages").Count(c => c.IsVisible);
+            return Seen.Get<Control[]>(Hud(state), "_livesImages").Count(c => c.IsVisible);
         }
 
         public static int Gauge(PlayGameState state)
         {
-            object gauge = Field<object>(Hud(state), "_gauge");
-            return ((Control)gauge).IsVisible ? Field<int>(gauge, "currentFrame") : -1;
+            object gauge = Seen.Get<object>(Hud(state), "_gauge");
+            return ((Control)gauge).IsVisible ? Seen.Get<int>(gauge, "currentFrame") : -1;
         }
 
         public static string Text(object screen, string label)
         {
-            return Field<Label>(screen, label).Text;
+            return Seen.Get<Label>(screen, label).Text;
         }
 
         public static List<TimeEvent> TimeEvents()
         {
-            return Field<Dictionary<float, List<TimeEvent>>>(Application.SunBurn.GetManager<TimeEventManager>(true), "_timeEvents").Values.SelectMany(l => l).ToList();
+            return Seen.Get<Dictionary<float, List<TimeEvent>>>(Application.SunBurn.GetManager<TimeEventManager>(true), "_timeEvents").Values.SelectMany(l => l).ToList();
         }
 
         public static Keys ShrinkKey

@@ -42,7 +42,7 @@ namespace PastRoller.Tests
 
         private static Screen Screen(object owner, string layer, string screen)
         {
-            return Field<Screen>(Field<object>(owner, layer), screen);
+            return Seen.Get<Screen>(Seen.Get<object>(owner, layer), screen);
         }
 
         // Up to the first item of the focused menu, down to the index, then Space and the 1 s blink.
@@ -88,7 +88,7 @@ namespace PastRoller.Tests
             Assert.Equal(State.Miss, markers[3].State);
             Assert.Equal(1, Hearts(state));
             Assert.Equal(0, Gauge(state));
-            Assert.True(((Control)Field<IDictionary>(Hud(state), "_feedImages")[State.Miss]).IsVisible);
+            Assert.True(((Control)Seen.Get<IDictionary>(Hud(state), "_feedImages")[State.Miss]).IsVisible);
         }
 
         [Theory]
@@ -156,10 +156,10 @@ namespace PastRoller.Tests
             _f.Press(Keys.Escape);
             _f.Play(3.6f);
             Assert.False(state.Player.Enabled);
-            Assert.True(Field<Control>(Hud(state), "_controllerLocked").IsVisible);
+            Assert.True(Seen.Get<Control>(Hud(state), "_controllerLocked").IsVisible);
             _f.Play(1f);
             Assert.True(state.Player.Enabled);
-            Assert.False(Field<Control>(Hud(state), "_controllerLocked").IsVisible);
+            Assert.False(Seen.Get<Control>(Hud(state), "_controllerLocked").IsVisible);
         }
 
         [Fact]
@@ -200,7 +200,7 @@ namespace PastRoller.Tests
             _f.Press(Keys.Escape);
             Choose(2);
             MainMenuLoads();
-            Assert.False(Field<Layer>(Application.GameState, "_pressStartLayer").IsVisible);
+            Assert.False(Seen.Get<Layer>(Application.GameState, "_pressStartLayer").IsVisible);
         }
 
         [Theory]
@@ -257,7 +257,7 @@ namespace PastRoller.Tests
 
             var hud = Hud(state);
             WaitUntil(_f, () => hud.ScoringActivated);
-            Assert.True(Field<Control>(hud, "_newRecordLabel").IsVisible);
+            Assert.True(Seen.Get<Control>(hud, "_newRecordLabel").IsVisible);
             Assert.Equal("200", Text(hud, "_pointsLabel"));
             Assert.Equal(new[] { "50%", "0%", "0%", "50%" }, new[] { "_perfectResultLabel", "_earlyResultLabel", "_lateResultLabel", "_missResultLabel" }.Select(l => Text(hud, l)));
             Assert.EndsWith(" 50%", Text(hud, "_percentageResultLabel"));
@@ -274,7 +274,7 @@ namespace PastRoller.Tests
             var narration = (NarrationGameState)Application.GameState;
             Assert.Equal(1, narration.Level);
             Assert.Equal(speedUp, narration.SpeedUp);
-            Assert.Equal(difficulty, Field<Difficulty>(narration, "_difficulty"));
+            Assert.Equal(difficulty, Seen.Get<Difficulty>(narration, "_difficulty"));
         }
 
         [Fact]
@@ -285,11 +285,11 @@ namespace PastRoller.Tests
             WaitUntil(_f, () => hud.ScoringActivated);
             Assert.Equal(0, state.Player.Lives);
             Assert.False(Screen(state, "_playerNameLayer", "_playerNameMenu").IsVisible);
-            Assert.False(Field<Control>(hud, "_newRecordLabel").IsVisible);
+            Assert.False(Seen.Get<Control>(hud, "_newRecordLabel").IsVisible);
             Assert.Equal("100%", Text(hud, "_missResultLabel"));
 
             _f.Press(Keys.Space);
-            Assert.True(hud.NarrationActivated && Field<Control>(hud, "_zeroLivesLabel").IsVisible);
+            Assert.True(hud.NarrationActivated && Seen.Get<Control>(hud, "_zeroLivesLabel").IsVisible);
             _f.Press(Keys.Escape);
             MainMenuLoads();
         }
@@ -312,12 +312,12 @@ namespace PastRoller.Tests
             for (int i = 0; i < 2; i++)
             {
                 var menu = Application.GameState;
-                Assert.True(Field<Layer>(menu, "_pressStartLayer").IsVisible);
+                Assert.True(Seen.Get<Layer>(menu, "_pressStartLayer").IsVisible);
                 Wait(_f, 1.1f);
                 _f.Press(Keys.Space);
                 WaitUntil(_f, () => SessionManager.GetIdentifiedPlayer(LogicalPlayerIndex.One) != null);
                 Wait(_f, 1.2f);
-                Assert.False(Field<Layer>(menu, "_pressStartLayer").IsVisible);
+                Assert.False(Seen.Get<Layer>(menu, "_pressStartLayer").IsVisible);
                 if (i == 1)
                     return;
                 sessions.SignOut(PlayerIndex.One);
