@@ -83,13 +83,13 @@ namespace PastRoller
 
         public static KeyboardType CurrentKeyboardType { get; private set; }
 
-        [DllImport("user32.dll")]
+        [DllImport("user32.dll", SetLastError = true)]
         private static extern IntPtr GetKeyboardLayout(int WindowsThreadProcessID);
 
-        [DllImport("user32.dll")]
+        [DllImport("user32.dll", SetLastError = true)]
         private static extern IntPtr GetForegroundWindow();
 
-        [DllImport("user32.dll")]
+        [DllImport("user32.dll", SetLastError = true)]
         private static extern int GetWindowThreadProcessId(
             IntPtr handleWindow,
             out int lpdwProcessID);
@@ -297,7 +297,8 @@ namespace PastRoller
                 Application.Input.GetPlayerInput(PlayerIndex.One).UseKeyboardMouseInput = !GamePadIsConnected;
             }
             GameApplication.gameTime = gameTime;
-            // Exceptions from the base update are swallowed so the game loop keeps running.
+            // Exceptions from the base update are swallowed so the game loop keeps running; all
+            // but the input driver's are reported on the console.
             try
             {
                 base.Update(gameTime);
@@ -310,6 +311,7 @@ namespace PastRoller
             catch (Exception e)
             {
                 var msg = e.Message;
+                Console.Out.WriteLine("error " + msg);
             }
         }
 

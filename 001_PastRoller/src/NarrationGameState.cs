@@ -228,10 +228,14 @@ namespace PastRoller
                         // Game state loading must be after the latest narration slide
                         if (Level >= 1)
                         {
+                            // With no slides there is no layer to hide.
                             Timer.Create(1f, false, tick =>
                             {
-                                currentTransitionLayer.Deactivate();
-                                currentTransitionLayer.IsVisible = false;
+                                if (currentTransitionLayer != null)
+                                {
+                                    currentTransitionLayer.Deactivate();
+                                    currentTransitionLayer.IsVisible = false;
+                                }
                             });
 
                             OnNextLevel();

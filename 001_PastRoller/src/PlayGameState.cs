@@ -556,8 +556,8 @@ namespace PastRoller
                     // A zero score never enters the table, even if there would be room.
                     if (this.Player.Points > 0 && save.IsHighScore(_difficulty, Level, this.Player.Points))
                     {
-                        // The handler is attached only here, so name entry saves a score only
-                        // after a real high score.
+                        // The handler is attached only here and detached once the name is entered,
+                        // so name entry saves a score only after a real high score, and once.
                         this._playerNameLayer.PlayerNameEntered += OnPlayerNameEntered;
                         this._playerNameLayer.Activate();
                     }
@@ -575,6 +575,7 @@ namespace PastRoller
 
         private void OnPlayerNameEntered(object sender, EventArgs e)
         {
+            this._playerNameLayer.PlayerNameEntered -= OnPlayerNameEntered;
             //we save the new high score
             SaveGame save = this.GameApplication.SaveGame;
             // The score is stored under the profile's display name, which is also kept as the last

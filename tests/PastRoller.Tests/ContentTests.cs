@@ -90,7 +90,7 @@ namespace PastRoller.Tests
             var device = _fixture.Game.GraphicsDevice;
             using (var content = NewContent())
             using (var batch = new SpriteBatch(device))
-            using (var target = new RenderTarget2D(device, 64, 32))
+            using (var target = new RenderTarget2D(device, 512, 32))
             {
                 var fonts = new Dictionary<string, SpriteFont> { { "default", content.Load<SpriteFont>("Fonts/Font") }, { "b", content.Load<SpriteFont>("Fonts/FontBold") } };
                 device.SetRenderTarget(target);
@@ -107,10 +107,21 @@ namespace PastRoller.Tests
                 }
                 Assert.Equal("Malformed text", Assert.Throws<Exception>(() => NarrationLayer.DrawTextLine(batch, fonts["default"], "A [b]OPEN", Vector2.Zero, Color.White, fonts, 1f)).Message);
                 Assert.Equal("Malformed text", Assert.Throws<Exception>(() => NarrationLayer.DrawTextLine(batch, fonts["default"], "A [color:#FF0000]OPEN", Vector2.Zero, Color.White, fonts, 1f)).Message);
-                var pixels = new Color[64 * 32];
+                var pixels = new Color[512 * 32];
                 target.GetData(pixels);
                 Assert.Contains(pixels, pixel => pixel.R > 128 && pixel.G == 0 && pixel.B == 0);
                 Assert.DoesNotContain(pixels, pixel => pixel.G > 0);
+
+                // The text after a bold part starts where the wider bold part ends.
+                string bold = new string('M', 20);
+                device.SetRenderTarget(target);
+                device.Clear(Color.Transparent);
+                batch.Begin();
+                NarrationLayer.DrawTextLine(batch, fonts["default"], "[b]" + bold + "[/b].", Vector2.Zero, Color.White, fonts, 1f);
+                batch.End();
+                device.SetRenderTarget(null);
+                target.GetData(pixels);
+                Assert.True(Enumerable.Range(0, pixels.Length).Where(i => pixels[i].A > 0).Max(i => i % 512) > fonts["b"].MeasureString(bold).X);
             }
         }
 

@@ -69,11 +69,12 @@ namespace PastRoller.Tests
             f.Game.LoadGameState(state, new LevelLoadingGameState(f.Game, level));
             WaitUntil(f, () => state.IsLoadingComplete && state.Player != null);
 
-            var ground = new[] { -100f, 0f, 5000f }.Select(x => new VertexPositionNormalTextureBump { Position = new Vector3(x, Y - 1, 0) }).ToArray();
+            // The ground shares its vertex buffer with another mesh placed before it, 50 units higher.
+            var ground = new[] { Y + 49, Y - 1 }.SelectMany(y => new[] { -100f, 0f, 5000f }.Select(x => new VertexPositionNormalTextureBump { Position = new Vector3(x, y, 0) })).ToArray();
             var buffer = new VertexBuffer(f.Game.GraphicsDevice, VertexPositionNormalTextureBump.VertexDeclaration, ground.Length, BufferUsage.None);
             buffer.SetData(ground);
             var collision = new LevelCollision();
-            collision.RenderableMeshes.Add(new RenderableMesh { VertexBuffer = buffer, VertexCount = ground.Length, MeshBoundingSphere = new BoundingSphere(Vector3.Zero, 1) });
+            collision.RenderableMeshes.Add(new RenderableMesh { VertexBuffer = buffer, VertexBase = 3, VertexCount = 3, MeshBoundingSphere = new BoundingSphere(Vector3.Zero, 1) });
             var scene = new List<SceneEntity> { At<SpawnPoint>(0), collision, At<EndLevel>(endX) };
             if (!float.IsNaN(musicX))
                 scene.Add(Music(musicX));

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using Indiefreaks.Xna.Core;
 using Indiefreaks.Xna.Rendering.Gui;
+using InputManager = Indiefreaks.Xna.Input.InputManager;
 using LannoRix.Utils;
 using Microsoft.Xna.Framework.Input;
 using PastRoller.Layers;
@@ -186,6 +187,9 @@ namespace PastRoller.Tests
             Assert.True(Seen.Open(root));
             Assert.Equal("STORY", Seen.Focused(root));
             Assert.Contains("NEXT", Seen.Shown());
+            // The hidden prompt no longer listens for logins: the session manager outlives it.
+            var logins = Seen.Get<Delegate>(Application.SunBurn.GetManager<Indiefreaks.Xna.Sessions.ISessionManager>(true), "PlayerLogin");
+            Assert.DoesNotContain(Seen.Get<object>(state, "_pressStartLayer"), logins == null ? new object[0] : logins.GetInvocationList().Select(d => d.Target));
         }
 
         [Fact]
@@ -269,6 +273,7 @@ namespace PastRoller.Tests
             Assert.True(Seen.Open(credits));
             Assert.DoesNotContain(labels, l => l.Text.Contains("??"));
             Assert.Contains("BACK", Seen.Shown());
+            Assert.True(Seen.Get<Control>(credits, "buttonB").IsVisible);
             int top = labels[0].Y;
             Wait(0.5f);
             Assert.True(labels[0].Y < top, "the credits do not scroll");
@@ -283,6 +288,30 @@ namespace PastRoller.Tests
             for (float t = 0; credits.IsVisible && t < 60f; t += 0.2f) Game.Frame(0.2f);
             Wait(0.6f);
             Assert.True(Seen.Open(root));
+        }
+
+        [Fact]
+        public void AMenuClicksItsRemainingItemAfterItsFocusedLastItemIsRemoved()
+        {
+            var menu = new HorizontalMenuScreen();
+            var first = new Button("Fonts/04b03b", "FIRST");
+            int clicks = 0;
+            first.Clicked += (sender, e) => clicks++;
+            menu.Add(first);
+            menu.Add(new Button("Fonts/04b03b", "LAST"));
+            void Step(params Keys[] keys)
+            {
+                InputManager.SimulatedKeyboard = new KeyboardState(keys);
+                typeof(InputManager).GetMethod("Update", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Application.Input, new object[] { new Microsoft.Xna.Framework.GameTime() });
+                menu.HandleInput(Application.Input.PlayerOne, new Microsoft.Xna.Framework.GameTime());
+            }
+            Step(Keys.Right);
+            Step();
+            Assert.Equal("LAST", Seen.Focused(menu));
+            menu.Remove(Seen.Items(menu)[1]);
+            Step(Keys.Space);
+            Step();
+            Assert.Equal(1, clicks);
         }
 
         [Fact]

@@ -9,10 +9,12 @@ using Indiefreaks.Xna.Rendering.Gui;
 using Indiefreaks.Xna.Sessions;
 using Indiefreaks.Xna.Sessions.Local;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using PastRoller.Game;
 using PastRoller.Managers;
 using PastRoller.SceneEntities;
+using SynapseGaming.LightingSystem.Rendering;
 using Xunit;
 using static PastRoller.Tests.LevelHarness;
 using State = PastRoller.SceneEntities.Marker.MarkerState;
@@ -99,24 +101,31 @@ namespace PastRoller.Tests
             bool shrink = level == 2;
             Marker start = shrink ? At<StartShrinkMarker>(40.25f) : At<StartExpandMarker>(40.25f);
             Marker end = shrink ? At<EndShrinkMarker>(80.25f) : At<EndExpandMarker>(80.25f);
-            var state = Start(_f, level, Difficulty.Normal, 1f, 1000f, NoMusic, start, end);
+            // A later trail's start marker earns nothing while the player is on this trail.
+            Marker later = shrink ? At<StartShrinkMarker>(300.25f) : At<StartExpandMarker>(300.25f);
+            var state = Start(_f, level, Difficulty.Normal, 1f, 1000f, NoMusic, start, end, later);
             RollTo(_f, state, 39.25f);
             InputManager.SimulatedKeyboard = new KeyboardState(shrink ? ShrinkKey : Keys.D);
-            _f.Play(0.05f);
+            _f.Game.Frame();
             Assert.Equal(State.Perfect, start.State);
             Assert.True(state.Player.OnTrail);
             Assert.Equal(100, state.Player.LivePoints);
             for (int i = 0; i < 5; i++)
                 _f.Game.Frame(0.1f);
             Assert.Equal(125, state.Player.LivePoints);
+            // At 60 frames a second a frame earns under one point; the fractions still add up.
+            _f.Play(0.5f);
+            Assert.InRange(state.Player.LivePoints, 149, 150);
 
             if (holdToEnd)
             {
                 RollTo(_f, state, 82f);
                 _f.Release();
+                int live = state.Player.LivePoints;
                 Assert.Equal(State.Perfect, end.State);
-                Assert.Equal(2 * 125, state.Player.Points);
-                Assert.Equal("2x 125", Text(Hud(state), "_livePointsLabel"));
+                Assert.True(live > 150);
+                Assert.Equal(2 * live, state.Player.Points);
+                Assert.Equal("2x " + live, Text(Hud(state), "_livePointsLabel"));
                 Assert.Equal(2, Gauge(state));
             }
             else
@@ -138,6 +147,10 @@ namespace PastRoller.Tests
             var events = TimeEvents();
             var control = events.OfType<ControlTimeEvent>().Single();
             Assert.Equal(6, events.Count);
+            var sound = events.OfType<SoundTimeEvent>().Single();
+            sound.OnProcess(new GameTime());
+            Assert.Equal(SoundState.Playing, Seen.Get<SoundEffectInstance>(sound, "soundEffectInstance").State);
+            sound.Reset();
             RollTo(_f, state, 25f);
             Assert.False(Events.IsStarted);
             Assert.All(events, e => Assert.Equal(0, e.ExcecutionCount));
@@ -275,6 +288,49 @@ namespace PastRoller.Tests
             Assert.Equal(1, narration.Level);
             Assert.Equal(speedUp, narration.SpeedUp);
             Assert.Equal(difficulty, Seen.Get<Difficulty>(narration, "_difficulty"));
+        }
+
+        [Fact]
+        public void ARetryAfterAHighScoreSavesTheNextHighScoreOnce()
+        {
+            var state = Start(_f, 2, Difficulty.Normal, 1f, 120f, NoMusic, At<JumpMarker>(40.25f), At<JumpMarker>(60.25f), At<JumpMarker>(80.25f));
+            var name = Screen(state, "_playerNameLayer", "_playerNameMenu");
+            var hud = Hud(state);
+            Func<int> saved = () => _f.Game.SaveGame.HighScores.Count(i => i.Level == 2 && i.Score == 200);
+            int before = saved();
+            for (int run = 1; run <= 2; run++)
+            {
+                RollTo(_f, state, 39.25f);
+                _f.Press(Keys.S);
+                WaitUntil(_f, () => name.HasFocus);
+                Assert.Equal(0, state.Player.Lives);
+                _f.Press(Keys.Enter);
+                WaitUntil(_f, () => hud.ScoringActivated);
+                Assert.Equal(before + run, saved());
+
+                // Scoring, then the retry offered with no heart left.
+                var player = state.Player;
+                _f.Press(Keys.Space);
+                _f.Press(Keys.Space);
+                WaitUntil(_f, () => state.Player != player && state.Player.Enabled && hud.LevelTitleActivated);
+                _f.Press(Keys.Space);
+                _f.PlayUntil(() => state.PlayerBall.IsMoving);
+            }
+        }
+
+        [Fact]
+        public void AnEntitySubmittedAgainAfterItsRemovalStaysInTheObjectManager()
+        {
+            var manager = new CustomObjectManager2(Application.SunBurn);
+            var entity = new SceneObject("Entity");
+            var found = new System.Collections.Generic.List<SceneEntity>();
+            manager.Submit(entity);
+            manager.Update(new GameTime());
+            manager.Remove(entity);
+            manager.Submit(entity);
+            manager.Update(new GameTime());
+            manager.FindFast(found);
+            Assert.Equal(new SceneEntity[] { entity }, found);
         }
 
         [Fact]

@@ -1,5 +1,9 @@
+using System;
+using System.Runtime.CompilerServices;
 using Indiefreaks.Xna.Core;
+using Indiefreaks.Xna.Rendering.Gui;
 using Microsoft.Xna.Framework.Input;
+using PastRoller.Layers;
 using Xunit;
 
 namespace PastRoller.Tests
@@ -24,6 +28,23 @@ namespace PastRoller.Tests
             _fixture.Play(0.5f);
             _fixture.Press(Keys.Space);
             _fixture.PlayUntil(() => Application.GameState is MainMenuGameState && Application.GameState.IsLoadingComplete);
+        }
+
+        [Fact]
+        public void SplashLayersAndImagesCollectedBeforeLoadingLeaveTheGameRunning()
+        {
+            Unloaded(Application.GameState);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            _fixture.Play(0.1f);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void Unloaded(GameState state)
+        {
+            new IxreRelLayer(state);
+            new ControllerSplashLayer(state);
+            new AnimatedImage("Textures/UI/gauge", AnimatedImage.Orientation.horizontal, 6, 6, false);
         }
     }
 }

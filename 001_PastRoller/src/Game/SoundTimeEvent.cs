@@ -48,9 +48,9 @@ namespace PastRoller.Game
 
         public override void OnProcess(GameTime gameTime)
         {
-            // Play on an instance that is already playing does nothing, so calling this on every
+            // Play is skipped on an instance that is already playing, so calling this on every
             // process tick does not restart the clip.
-            if (this.soundEffectInstance.State != SoundState.Stopped )
+            if (this.soundEffectInstance.State != SoundState.Playing )
             {
                 this.soundEffectInstance.Play();
             }

@@ -32,12 +32,13 @@ namespace PastRoller.Layers
 
         /// <summary>
         /// Both resources are released in the finalizer; the texture is only set once LoadContent
-        /// has run.
+        /// has run, so it is released only if it was loaded.
         /// </summary>
         ~ControllerSplashLayer()
         {
             _spriteRenderer.Dispose();
-            _backgroundTexture.Dispose();
+            if (_backgroundTexture != null)
+                _backgroundTexture.Dispose();
         }
 
         #region IContentHost Members

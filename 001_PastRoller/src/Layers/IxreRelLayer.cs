@@ -37,12 +37,14 @@ namespace PastRoller.Layers
 		}
 
         /// <summary>
-        /// The finalizer frees graphics objects; the texture is null unless LoadContent ran.
+        /// The finalizer frees graphics objects; the texture is null unless LoadContent ran, and is
+        /// then left alone.
         /// </summary>
         ~IxreRelLayer()
         {
             _spriteRenderer.Dispose();
-            _backgroundTexture.Dispose();
+            if (_backgroundTexture != null)
+                _backgroundTexture.Dispose();
         }
 
         #region IContentHost Members

@@ -155,10 +155,9 @@ namespace PastRoller.Layers
                 // When you change the LoadingPercentage of a GameState, the GameState will send a GuiInvalidationMessage that will cause the Application to redraw all layers and controls.
                 _progressBarImage.Scale = new Vector2(GameApplication.GameState.LoadingPercentage / 100 * 1196, 20);
                 _progressBarImage.Invalidate();
-                // Only this tick's frame time is added, not all time since the last tick, so tips
-                // advance more slowly than 7 real seconds when frames are faster than the tick
-                // period.
-                customTextsElapsedTime += (float)gameTime.ElapsedGameTime.TotalSeconds;
+                // Each tick adds its whole period, so tips change every 7 seconds whenever frames
+                // are shorter than the period.
+                customTextsElapsedTime += frequency;
                 if (customTextsElapsedTime >= LevelLoadingLayer.CUSTOM_TEXT_DURATION)
                 {
                     // Subtracting instead of zeroing keeps the leftover so the rotation period

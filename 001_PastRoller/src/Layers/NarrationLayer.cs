@@ -99,12 +99,13 @@ namespace PastRoller.Layers
         }
 
         /// <summary>
-        /// The finalizer repeats Deactivate's disposal, so after Deactivate the sprite batch is
-        /// disposed a second time. The texture check guards only the texture.
+        /// The finalizer repeats Deactivate's disposal; the checks skip what Deactivate has
+        /// already disposed.
         /// </summary>
         ~NarrationLayer()
         {
-            _spriteRenderer.Dispose();
+            if (!_spriteRenderer.IsDisposed)
+                _spriteRenderer.Dispose();
             _textsEnumerator.Dispose();
             if (_backgroundTexture != null && !_backgroundTexture.IsDisposed)
             {
@@ -218,10 +219,10 @@ namespace PastRoller.Layers
                 // value it was given, which is not exactly the end point.
                 if (elapsedTime < slide.image.movementTime)
                 {
-                    // The Lerp runs from 1 down to 0, so the offset shrinks as time passes. With
-                    // start (0,0), end (100,0) and half the time gone, the offset is (50,0) and
-                    // imagePos is (50,0). Early frames sit near the end position.
-                    Vector2 _delta = (slide.image.endPosition - slide.image.startPosition) * MathHelper.Lerp(1, 0, Math.Min(1, (elapsedTime / slide.image.movementTime)));
+                    // The Lerp runs from 0 up to 1, so the offset grows as time passes. With start
+                    // (0,0), end (100,0) and half the time gone, the offset is (50,0) and imagePos
+                    // is (50,0). Early frames sit near the start position.
+                    Vector2 _delta = (slide.image.endPosition - slide.image.startPosition) * MathHelper.Lerp(0, 1, Math.Min(1, (elapsedTime / slide.image.movementTime)));
 
                     imagePos = slide.image.startPosition + _delta;
                 }
@@ -338,7 +339,8 @@ namespace PastRoller.Layers
         /// <summary>
         /// Draws one line with inline markup by recursion. It splits around the last colour tag, or
         /// the last bold tag if there is no colour tag. The three parts are drawn left to right,
-        /// and each x offset is measured on markup-stripped text in the base font.
+        /// and each x offset is measured on markup-stripped text in the base font, except that the
+        /// text after a bold part is offset by that part's width in the bold font.
         /// </summary>
         public static void DrawTextLine(SpriteBatch spriteBatch, SpriteFont font, string text, Vector2 position, Color color, Dictionary<string, SpriteFont> fonts, float alpha)
         {
@@ -387,10 +389,10 @@ namespace PastRoller.Layers
                     string cleanedS2 = NarrationLayer.CleanFormattedText(s2);
 
                     NarrationLayer.DrawTextLine(spriteBatch, font, s1, position, color, fonts, alpha);
-                    // The bold part is drawn in the bold font, but the text after it is offset
-                    // using the regular font's width.
+                    // The bold part is drawn in the bold font, and the text after it is offset by
+                    // the bold part's width in that font.
                     NarrationLayer.DrawTextLine(spriteBatch, fonts["b"], s2, position + new Vector2(font.MeasureString(cleanedS1).X * 1, 0), color, fonts, alpha);
-                    NarrationLayer.DrawTextLine(spriteBatch, font, s3, position + new Vector2(font.MeasureString(cleanedS1 + cleanedS2).X * 1, 0), color, fonts, alpha);
+                    NarrationLayer.DrawTextLine(spriteBatch, font, s3, position + new Vector2((font.MeasureString(cleanedS1).X + fonts["b"].MeasureString(cleanedS2).X) * 1, 0), color, fonts, alpha);
                 }
                 else
                 {

@@ -41,8 +41,8 @@ namespace PastRoller.Layers
 
 		~PressStartLayer()
 		{
-			// The finalizer unhooks the login handler, since the session manager's event holds a
-			// reference to this layer.
+			// The login handler is unhooked whenever the prompt is hidden, as the menu replaces it
+			// after a login; the finalizer unhooks it in any case.
 			Application.SunBurn.GetManager<ISessionManager>(true).PlayerLogin -= OnPlayerIdentified;
 		}
 
@@ -56,12 +56,17 @@ namespace PastRoller.Layers
 		{
 			IsVisible = true;
 			_pressStartScreen.IsVisible = true;
+			// Listens for the next login again; removing first keeps a single subscription.
+			Application.SunBurn.GetManager<ISessionManager>(true).PlayerLogin -= OnPlayerIdentified;
+			Application.SunBurn.GetManager<ISessionManager>(true).PlayerLogin += OnPlayerIdentified;
 		}
 
 		public void Deactivate()
 		{
 			IsVisible = false;
 			_pressStartScreen.IsVisible = false;
+			// The session manager outlives this layer, so the handler goes with the prompt.
+			Application.SunBurn.GetManager<ISessionManager>(true).PlayerLogin -= OnPlayerIdentified;
 		}
 
 		private void OnGameStateLoadingCompleted(object sender, EventArgs e)

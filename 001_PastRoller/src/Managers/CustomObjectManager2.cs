@@ -34,7 +34,7 @@ namespace PastRoller.Managers
         /// <summary>
         /// Removals wait here just like additions and are applied at the start of Update. Update
         /// applies additions before removals, so an entity added and removed in the same frame ends
-        /// up removed.
+        /// up removed; submitting it again after its removal cancels that removal.
         /// </summary>
         private List<SceneEntity> _sceneEntitiesToRemove;
 
@@ -159,6 +159,7 @@ namespace PastRoller.Managers
             // The add is queued and becomes visible to Find only after the next unpaused Update.
             // OnSubmittedToManager fires at once, before the entity appears in any search.
             _sceneEntitiesToAdd.Add(obj);
+            _sceneEntitiesToRemove.Remove(obj);
             _isUpdated = true;
 
             obj.OnSubmittedToManager(this);
@@ -169,6 +170,8 @@ namespace PastRoller.Managers
         /// </summary>
         public void Unload()
         {
+            _sceneEntitiesToAdd.Clear();
+            _sceneEntitiesToRemove.Clear();
             Clear();
         }
 

@@ -33,10 +33,10 @@ namespace PastRoller.SceneEntities
             {
                 foreach (RenderableMesh rm in RenderableMeshes)
                 {
-                    VertexPositionNormalTextureBump[] vtc = new VertexPositionNormalTextureBump[rm.VertexBuffer.VertexCount];
-                    // The read starts at the mesh's own base vertex within the shared buffer, but
-                    // the element count is the whole buffer's VertexCount.
-                    rm.VertexBuffer.GetData<VertexPositionNormalTextureBump>(rm.VertexStreamOffset + rm.VertexBase * rm.VertexBuffer.VertexDeclaration.VertexStride, vtc, 0, rm.VertexBuffer.VertexCount, rm.VertexBuffer.VertexDeclaration.VertexStride);
+                    VertexPositionNormalTextureBump[] vtc = new VertexPositionNormalTextureBump[rm.VertexCount];
+                    // The read starts at the mesh's own base vertex within the shared buffer and
+                    // takes only the mesh's own VertexCount.
+                    rm.VertexBuffer.GetData<VertexPositionNormalTextureBump>(rm.VertexStreamOffset + rm.VertexBase * rm.VertexBuffer.VertexDeclaration.VertexStride, vtc, 0, rm.VertexCount, rm.VertexBuffer.VertexDeclaration.VertexStride);
                     foreach (VertexPositionNormalTextureBump v in vtc)
                     {
                         // World is read at submission time, so moving this object later does not

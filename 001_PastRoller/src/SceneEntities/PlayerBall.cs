@@ -378,7 +378,7 @@ namespace PastRoller.SceneEntities
 				}
 				else if (!isShrink && currentShrinkStep > 0 && elapsedShrinkTime >= 1)
 				{
-					for (int i = 0; i < currentShrinkStep; i++)
+					for (int i = 0, steps = currentShrinkStep; i < steps; i++)
 					{
 						world *= Matrix.CreateScale(1 / currentScale);
 						ballRadius *= 1 / currentScale;

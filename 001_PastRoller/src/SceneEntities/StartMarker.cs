@@ -22,6 +22,16 @@ namespace PastRoller.SceneEntities
 	{
         public StartMarker () { }
 
+        /// <summary>
+        /// The start marker whose trail the player is on; only it earns live points.
+        /// </summary>
+        private static StartMarker _trailMarker;
+
+        /// <summary>
+        /// The part of a live point earned but not yet counted, carried to the next frame.
+        /// </summary>
+        private float _livePointsFraction;
+
         public int PointsPerSecond                  
         { 
             get;
@@ -92,17 +102,19 @@ namespace PastRoller.SceneEntities
 
                 // if we successfully complete the start marker, the ball should be within its pivot pipe
                 gameState.Player.OnTrail = true;
+                _trailMarker = this;
             }
         }
 
         /// <summary>
-        /// Truncates toward zero, so short frames can earn nothing: 50 points per second over 0.016
-        /// s is 0.8, which becomes 0.
+        /// Returns whole points and keeps the fraction for the next call, so short frames add up:
+        /// 50 points per second over 0.016 s is 0.8, which counts once the fractions reach 1.
         /// </summary>
         public int ComputeLivePoints(float duration)
         {
             float livePoints = 0.0f;
-            livePoints = PointsPerSecond * (float)duration;
+            livePoints = PointsPerSecond * (float)duration + _livePointsFraction;
+            _livePointsFraction = livePoints - (int)livePoints;
 
             return (int)livePoints;
         }
@@ -114,22 +126,23 @@ namespace PastRoller.SceneEntities
             PlayGameState gameState = (PlayGameState)Application.GameState;
 
             // As long as the player is in game and has been correctly activated
-            if (gameState.Player.Enabled && gameState.Player.OnTrail)
+            if (gameState.Player.Enabled && gameState.Player.OnTrail && _trailMarker == this)
             {
 				Button currentButton  = GetInputButton();
 				
-                // On release the streak ends, but points for this same frame are still added
-                // below, so LivePoints can be non-zero right after a reset.
+                // On release the streak ends and no points are added for this frame, so
+                // LivePoints stays at zero after a reset.
                 if (currentButton.IsReleased)
                 {
                     gameState.Player.OnTrail = false;
                     gameState.Player.LivePoints = 0;
 
 					gameState.Player.ResetSucess();
+                    return;
                 }
 
-                // Runs on every marker instance that is updated, so each one adds its own share
-                // per frame while OnTrail is true.
+                // Only the marker that started the trail adds its share per frame while OnTrail
+                // is true.
                 int pointsEarned = ComputeLivePoints((float)gametime.ElapsedGameTime.TotalSeconds);
                 gameState.Player.LivePoints += pointsEarned;
             }

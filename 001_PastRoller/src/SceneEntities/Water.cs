@@ -249,7 +249,7 @@ public class Water : SceneObject, IContentHost
                             RenderableMeshes[0].VertexStreamOffset + RenderableMeshes[0].VertexBase * RenderableMeshes[0].VertexBuffer.VertexDeclaration.VertexStride,
                             data,
                             0,
-                            RenderableMeshes[0].VertexBuffer.VertexCount,
+                            RenderableMeshes[0].VertexCount,
                             RenderableMeshes[0].VertexBuffer.VertexDeclaration.VertexStride);
 
             for (int i = 0, length = data.Length; i < length; i++)
@@ -265,9 +265,14 @@ public class Water : SceneObject, IContentHost
                 data[i].TextureCoordinate.Y = ((float)y) / 30.0f;
             }
 
-            // The vertices are written back into the shared buffer, so every object using this
-            // mesh sees the flattened plane.
-            RenderableMeshes[0].VertexBuffer.SetData(data);
+            // The vertices are written back where they were read in the shared buffer, so every
+            // object using this mesh sees the flattened plane.
+            RenderableMeshes[0].VertexBuffer.SetData(
+                            RenderableMeshes[0].VertexStreamOffset + RenderableMeshes[0].VertexBase * RenderableMeshes[0].VertexBuffer.VertexDeclaration.VertexStride,
+                            data,
+                            0,
+                            data.Length,
+                            RenderableMeshes[0].VertexBuffer.VertexDeclaration.VertexStride);
 
 
             setup = true;

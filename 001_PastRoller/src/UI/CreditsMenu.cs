@@ -305,6 +305,7 @@ namespace PastRoller.UI
             _sunBurnImage.X = (int)GameTools.CenterX - _sunBurnImage.Width / 2;
             _bepuPhysicsImage.X = (int)GameTools.CenterX - _bepuPhysicsImage.Width / 2;
 
+            buttonB.IsVisible = true;
             catalogue.Add(buttonB);
             catalogue.Add(textB);
         }

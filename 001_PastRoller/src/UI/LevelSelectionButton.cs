@@ -89,10 +89,11 @@ namespace PastRoller.UI
                                                     {
                                                         // The blink is stopped before the base click so it
                                                         // does not keep changing a skin after the click is
-                                                        // handled; text colour is reset but alpha stays at
-                                                        // whatever the last toggle left.
+                                                        // handled; text colour and background alpha are
+                                                        // reset.
                                                         blinkTimer.Stop();
                                                         Selected.TextColor = NormalColor;
+                                                        Selected.BackgroundTextureAlpha = 1f;
                                                         // Base click runs one second after the click, once
                                                         // the blink has played.
                                                         base.OnClicked();

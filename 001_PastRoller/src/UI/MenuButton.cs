@@ -54,12 +54,13 @@ namespace PastRoller.UI
                 Invalidate();
             });
 
-            // One-shot timer that ends the blink, restores the normal text colour and then raises
-            // the real click.
+            // One-shot timer that ends the blink, restores the normal text colour and background
+            // alpha, and then raises the real click.
             Timer.Create(1f, false, delegate(Timer tick)
             {
                 blinkTimer.Stop();
                 Selected.TextColor = NormalColor;
+                Selected.BackgroundTextureAlpha = 0.75f;
                 DalayedClick();
             });
         }

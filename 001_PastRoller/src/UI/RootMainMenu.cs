@@ -12,7 +12,7 @@ namespace PastRoller.UI
     {
         private readonly MenuButton _storyMenuItem;
         private readonly Control _storyPlusMenuItemLocked;
-        private readonly Control _storyPlusMenuItemUnlocked;
+        private readonly MenuButton _storyPlusMenuItemUnlocked;
         private readonly MenuButton _highScoresMenuItem;
         private readonly MenuButton _controlsMenuItem;
         private readonly MenuButton _optionsMenuItem;

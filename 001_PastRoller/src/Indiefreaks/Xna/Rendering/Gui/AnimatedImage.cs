@@ -56,7 +56,9 @@ namespace Indiefreaks.Xna.Rendering.Gui
 
         ~AnimatedImage()
         {
-            _texture.Dispose();
+            // The texture belongs to the content manager and is shared with clones, so it is only
+            // let go here, never disposed.
+            _texture = null;
         }
 
         public Color Color { get; set; }
@@ -83,9 +85,8 @@ namespace Indiefreaks.Xna.Rendering.Gui
 
         public void GoTo(int imageFrame)
         {
-            // GoTo accepts 1 to frameCount while GoToAndStop accepts 0; frameCount itself is past
-            // the last zero-based frame until Refresh wraps it.
-            if (1 <= imageFrame && imageFrame <= frameCount)
+            // Both GoTo and GoToAndStop accept the zero-based frames 0 to frameCount - 1.
+            if (0 <= imageFrame && imageFrame < frameCount)
             {
                 currentFrame = imageFrame;
             }
@@ -93,7 +94,7 @@ namespace Indiefreaks.Xna.Rendering.Gui
 
         public void GoToAndStop(int imageFrame)
         {
-            if (0 <= imageFrame && imageFrame <= frameCount)
+            if (0 <= imageFrame && imageFrame < frameCount)
             {
                 Stop();
                 currentFrame = imageFrame;

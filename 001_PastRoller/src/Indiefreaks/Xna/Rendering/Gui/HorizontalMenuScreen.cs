@@ -24,8 +24,7 @@ namespace Indiefreaks.Xna.Rendering.Gui
         /// </summary>
         private readonly List<Control> _focusableControls;
         /// <summary>
-        /// Index into _focusableControls; Remove and RemoveAll do not adjust it, so it can point
-        /// past the end once the list shrinks.
+        /// Index into _focusableControls; Remove and RemoveAll keep it within the list.
         /// </summary>
         private int _focusedControlIndex;
         /// <summary>
@@ -93,6 +92,7 @@ namespace Indiefreaks.Xna.Rendering.Gui
             if (control.CanFocus)
             {
                 _focusableControls.Remove(control);
+                _focusedControlIndex = Math.Max(0, Math.Min(_focusedControlIndex, _focusableControls.Count - 1));
             }
 
             base.Remove(control);
@@ -101,6 +101,7 @@ namespace Indiefreaks.Xna.Rendering.Gui
         public override void RemoveAll()
         {
             _focusableControls.Clear();
+            _focusedControlIndex = 0;
             base.RemoveAll();
         }
 
