@@ -242,11 +242,13 @@ public class Water : SceneObject, IContentHost
         {
 
             VertexPositionNormalTextureBump[] data = new VertexPositionNormalTextureBump[RenderableMeshes[0].VertexCount];
+            // Where this mesh's vertices start in the shared buffer, in bytes.
+            int offset = RenderableMeshes[0].VertexStreamOffset + RenderableMeshes[0].VertexBase * RenderableMeshes[0].VertexBuffer.VertexDeclaration.VertexStride;
 
             // Fetch the vertex buffer (or one of them if there are more than one)
             // Copy the vertex buffer (can also be done without the temp buffer, just fetch it and move it to an IndexVertexData<T>
             RenderableMeshes[0].VertexBuffer.GetData<VertexPositionNormalTextureBump>(
-                            RenderableMeshes[0].VertexStreamOffset + RenderableMeshes[0].VertexBase * RenderableMeshes[0].VertexBuffer.VertexDeclaration.VertexStride,
+                            offset,
                             data,
                             0,
                             RenderableMeshes[0].VertexCount,
@@ -268,7 +270,7 @@ public class Water : SceneObject, IContentHost
             // The vertices are written back where they were read in the shared buffer, so every
             // object using this mesh sees the flattened plane.
             RenderableMeshes[0].VertexBuffer.SetData(
-                            RenderableMeshes[0].VertexStreamOffset + RenderableMeshes[0].VertexBase * RenderableMeshes[0].VertexBuffer.VertexDeclaration.VertexStride,
+                            offset,
                             data,
                             0,
                             data.Length,
