@@ -129,7 +129,7 @@ namespace PastRoller.Managers
                         {
                             // Seconds to ticks: 1 second is 10,000,000 ticks, so 1.5 s becomes
                             // 15,000,000.
-                            timeEvent.Process(new GameTime(new TimeSpan((long)(elapsedTime * 10000000.0f)), gametime.ElapsedGameTime));
+                            timeEvent.Process(new GameTime(new TimeSpan((long)(elapsedTime * TimeSpan.TicksPerSecond)), gametime.ElapsedGameTime));
                         }
                     }
                 }

@@ -14,10 +14,10 @@ namespace PastRoller.SceneEntities
         public EndExpandMarker()
           : base()
         {
-            PerfectPoints = 100;
-            AlmostPoints = 50;
+            PerfectPoints = MarkerConfig.ExpandPerfectPoints;
+            AlmostPoints = MarkerConfig.ExpandAlmostPoints;
             // Wider margin than the 100/50 points alone suggest; the timing window is 0.75.
-            Margin = .75f;
+            Margin = MarkerConfig.ExpandMargin;
             _markerParticleTrigger.ParticleSystemIndex = 2;
         }
 

@@ -62,10 +62,10 @@ namespace PastRoller.SceneEntities
                 // Once the ball is within 60 units short of the marker on X, the camera stops
                 // following it and the ball rolls out of view.
                 if (this.WorldBoundingSphere.Center.X <= player.World.Translation.X + 60) {
-                    ChaseCamera3D gm = Application.SunBurn.GetManager<ICameraManager>(true).ActiveCamera as ChaseCamera3D;
-                    if (gm != null)
+                    ChaseCamera3D camera = Application.SunBurn.GetManager<ICameraManager>(true).ActiveCamera as ChaseCamera3D;
+                    if (camera != null)
                     {
-                        gm.TargetEntity = null;
+                        camera.TargetEntity = null;
                     }
                 }
                 // Nothing here stops this from firing, so OnEndLevel is called on every rendered

@@ -16,10 +16,10 @@ namespace PastRoller.SceneEntities
     {	
     	public EndShrinkMarker() : base()
     	{	
-			PerfectPoints = 100;
-			AlmostPoints = 50;
+			PerfectPoints = MarkerConfig.ShrinkPerfectPoints;
+			AlmostPoints = MarkerConfig.ShrinkAlmostPoints;
 			
-			Margin = 0.75f;
+			Margin = MarkerConfig.ShrinkMargin;
 			
 			_markerParticleTrigger.ParticleSystemIndex = 3;
     	}

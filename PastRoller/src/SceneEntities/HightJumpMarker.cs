@@ -20,9 +20,9 @@ namespace PastRoller.SceneEntities
 		/// </summary>
 		public HightJumpMarker()
 		{
-			PerfectPoints = 100;
-			AlmostPoints = 50;
-			Margin = 0.75f;
+			PerfectPoints = MarkerConfig.HightJumpPerfectPoints;
+			AlmostPoints = MarkerConfig.HightJumpAlmostPoints;
+			Margin = MarkerConfig.HightJumpMargin;
 			_markerParticleTrigger.ParticleSystemIndex = 4;
 		}
 

@@ -16,10 +16,10 @@ namespace PastRoller.SceneEntities
     {	
     	public JumpMarker() : base()
     	{	
-			PerfectPoints = 100;
-			AlmostPoints = 50;
+			PerfectPoints = MarkerConfig.JumpPerfectPoints;
+			AlmostPoints = MarkerConfig.JumpAlmostPoints;
 			
-			Margin = 0.75f;
+			Margin = MarkerConfig.JumpMargin;
 			
 			_markerParticleTrigger.ParticleSystemIndex = 1;
     	}

@@ -61,7 +61,7 @@ namespace PastRoller.SceneEntities
 
             if (manager.ManagerType == typeof(IObjectManager))
             {
-                Application.SunBurn.GetManager<MarkerManager>(true).AddMarker((Marker)this);
+                Application.SunBurn.GetManager<MarkerManager>(true).AddMarker(this);
 
                 if (this._markerParticleTrigger != null)
                 {
@@ -187,18 +187,17 @@ namespace PastRoller.SceneEntities
         /// <param name="position"></param>
         protected void UpdateState(Vector3 position)
         {
-            // The names are inverted: rightBounds is the lower X and leftBounds the higher; a hit
-            // within Margin of the center is Perfect, e.g. with center 10 and Margin 1, 9 to 11 is
-            // Perfect.
-            float rightBounds, leftBounds;
-            rightBounds = this.World.Translation.X - Margin;
-            leftBounds = this.World.Translation.X + Margin;
+            // A hit within Margin of the center is Perfect, e.g. with center 10 and Margin 1, 9 to
+            // 11 is Perfect.
+            float leftBounds, rightBounds;
+            leftBounds = this.World.Translation.X - Margin;
+            rightBounds = this.World.Translation.X + Margin;
 
-            if (rightBounds <= position.X && position.X <= leftBounds)
+            if (leftBounds <= position.X && position.X <= rightBounds)
             {
                 this.State = MarkerState.Perfect;
             }
-            else if (position.X <= rightBounds)
+            else if (position.X <= leftBounds)
             {
                 // A smaller X means the ball has not yet reached the window.
                 this.State = MarkerState.Early;

@@ -37,22 +37,22 @@ namespace PastRoller.SceneEntities
 		/// Each field's speed is multiplied by speedUp where it is used; heights, smooth terms,
 		/// step counts and scale factors are not.
 		/// </summary>
-		private float speed = 30.0f;
+		private float speed = PlayerConfig.Speed;
 		private float speedUp = 1.0f;
-		private float rollingSpeed = 15.0f;
-		private float jumpSpeed = 36.0f;
-		private float jumpHeight = 5.0f;
-		private float jumpSmooth = 30.0f;
-		private float highJumpSpeed = 45.0f;
-		private float highJumpHeight = 9.0f;
-		private float highJumpSmooth = 38.0f;
-		private float shrinkSpeed = 50.0f;
-		private float shrinkSteps = 8.0f;
-		private float shrinkScale = 0.9f;
-		private float expandSpeed = 75.0f;
-		private float expandSteps = 8.0f;
-		private float expandScale = 1.07f;
-		private float deathZoneOffset = 5.0f;
+		private float rollingSpeed = PlayerConfig.RollingSpeed;
+		private float jumpSpeed = PlayerConfig.JumpSpeed;
+		private float jumpHeight = PlayerConfig.JumpHeight;
+		private float jumpSmooth = PlayerConfig.JumpSmooth;
+		private float highJumpSpeed = PlayerConfig.HighJumpSpeed;
+		private float highJumpHeight = PlayerConfig.HighJumpHeight;
+		private float highJumpSmooth = PlayerConfig.HighJumpSmooth;
+		private float shrinkSpeed = PlayerConfig.ShrinkSpeed;
+		private float shrinkSteps = PlayerConfig.ShrinkSteps;
+		private float shrinkScale = PlayerConfig.ShrinkScale;
+		private float expandSpeed = PlayerConfig.ExpandSpeed;
+		private float expandSteps = PlayerConfig.ExpandSteps;
+		private float expandScale = PlayerConfig.ExpandScale;
+		private float deathZoneOffset = PlayerConfig.DeathZoneOffset;
 		private bool isJump = false;
 		private JumpType jumpType;
 		private bool isShrink = false;

@@ -23,12 +23,12 @@ namespace PastRoller.SceneEntities
 		/// </summary>
 		public StartExpandMarker() : base()
 		{
-			PerfectPoints = 100;
-            AlmostPoints = 50;
+			PerfectPoints = MarkerConfig.ExpandPerfectPoints;
+            AlmostPoints = MarkerConfig.ExpandAlmostPoints;
 
-            Margin = 0.75f;
+            Margin = MarkerConfig.ExpandMargin;
 
-			PointsPerSecond = 50;
+			PointsPerSecond = MarkerConfig.ExpandPointsPerSecond;
 
             // Picks the particle system this marker type uses out of the shared set.
             _markerParticleTrigger.ParticleSystemIndex = 2;

@@ -112,8 +112,7 @@ namespace PastRoller.SceneEntities
         /// </summary>
         public int ComputeLivePoints(float duration)
         {
-            float livePoints = 0.0f;
-            livePoints = PointsPerSecond * (float)duration + _livePointsFraction;
+            float livePoints = PointsPerSecond * duration + _livePointsFraction;
             _livePointsFraction = livePoints - (int)livePoints;
 
             return (int)livePoints;

@@ -21,10 +21,10 @@ namespace PastRoller.SceneEntities
 		/// </summary>
 		public StartShrinkMarker()
 		{
-			PerfectPoints = 100;
-			AlmostPoints = 50;
-			Margin = 0.75f;
-			PointsPerSecond = 50;
+			PerfectPoints = MarkerConfig.ShrinkPerfectPoints;
+			AlmostPoints = MarkerConfig.ShrinkAlmostPoints;
+			Margin = MarkerConfig.ShrinkMargin;
+			PointsPerSecond = MarkerConfig.ShrinkPointsPerSecond;
 			_markerParticleTrigger.ParticleSystemIndex = 3;
 		}
 

@@ -263,8 +263,8 @@ public class Water : SceneObject, IContentHost
                 // The mesh's X and Y become the X and Z of a flat plane at height zero.
                 data[i].Position = new Vector3(x, 0, y);
                 // One texture repeat covers 30 world units, so x = 12 gives u = 0.4.
-                data[i].TextureCoordinate.X = ((float)x) / 30.0f;
-                data[i].TextureCoordinate.Y = ((float)y) / 30.0f;
+                data[i].TextureCoordinate.X = x / 30.0f;
+                data[i].TextureCoordinate.Y = y / 30.0f;
             }
 
             // The vertices are written back where they were read in the shared buffer, so every

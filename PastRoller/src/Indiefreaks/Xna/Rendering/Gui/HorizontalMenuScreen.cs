@@ -193,7 +193,7 @@ namespace Indiefreaks.Xna.Rendering.Gui
 
             // Working copy of the focus index; focus moves only if this ends up different from the
             // current index.
-            int removable = this._focusedControlIndex;
+            int focusIndex = this._focusedControlIndex;
             if (input.ThumbSticks.LeftStick.Y > 0f)
             {
                 // A value of exactly zero means the stick was just tilted, so the first step
@@ -201,7 +201,7 @@ namespace Indiefreaks.Xna.Rendering.Gui
                 // InputSensibility seconds have passed.
                 if (this._movementSleep.Equals(0f) || this._movementSleep >= this.InputSensibility)
                 {
-                    this._focusableControls[removable].OnInputUp();
+                    this._focusableControls[focusIndex].OnInputUp();
                     this._movementSleep = 0f;
                 }
                 this._movementSleep += (float)gameTime.ElapsedGameTime.TotalSeconds;
@@ -210,7 +210,7 @@ namespace Indiefreaks.Xna.Rendering.Gui
             {
                 if (this._movementSleep.Equals(0f) || this._movementSleep >= this.InputSensibility)
                 {
-                    this._focusableControls[removable].OnInputDown();
+                    this._focusableControls[focusIndex].OnInputDown();
                     this._movementSleep = 0f;
                 }
                 this._movementSleep += (float)gameTime.ElapsedGameTime.TotalSeconds;
@@ -222,11 +222,11 @@ namespace Indiefreaks.Xna.Rendering.Gui
                     // Moves right and stops at the last control without wrapping. The focused
                     // control also gets OnInputRight, which HighScoresMenu uses to slide to the
                     // next level.
-                    removable++;
+                    focusIndex++;
                     
-                    if (removable > this._focusableControls.Count - 1)
+                    if (focusIndex > this._focusableControls.Count - 1)
                     {
-                        removable = this._focusableControls.Count - 1;
+                        focusIndex = this._focusableControls.Count - 1;
                     }
                     this._focusableControls[this._focusedControlIndex].OnInputRight();
                     this._movementSleep = 0f;
@@ -239,11 +239,11 @@ namespace Indiefreaks.Xna.Rendering.Gui
                 {
                     // Moves left and stops at index 0 without wrapping, mirroring the right-hand
                     // case.
-                    removable--;
+                    focusIndex--;
                 
-                    if (removable < 0)
+                    if (focusIndex < 0)
                     {
-                        removable = 0;
+                        focusIndex = 0;
                     }
                     this._focusableControls[this._focusedControlIndex].OnInputLeft();
                     this._movementSleep = 0f;
@@ -255,12 +255,12 @@ namespace Indiefreaks.Xna.Rendering.Gui
                 // A centred stick resets the timer, so the next tilt acts immediately.
                 this._movementSleep = 0f;
             }
-            if (removable != this._focusedControlIndex)
+            if (focusIndex != this._focusedControlIndex)
             {
                 // The old control loses focus before the index changes, so exactly one control
                 // ends up focused.
                 this._focusableControls[this._focusedControlIndex].LoseFocus();
-                this._focusedControlIndex = removable;
+                this._focusedControlIndex = focusIndex;
                 this._focusableControls[this._focusedControlIndex].SetFocus();
             }
         }
