@@ -163,9 +163,9 @@ namespace PastRoller
         public void OnReturnToMainMenu()
         {
             Application.FadeOut(Color.Black, 1f);
-            // Level is set before CloseSession, so the OnSessionClosed handler sees int.MinValue
+            // Level is set before CloseSession, so the OnSessionClosed handler sees NONE_LEVEL
             // instead of a real level.
-            Level = int.MinValue;
+            Level = GameConfig.NONE_LEVEL;
             Application.SunBurn.GetManager<ISessionManager>().CloseSession();
         }
 

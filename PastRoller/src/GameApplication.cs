@@ -215,8 +215,8 @@ namespace PastRoller
 
             GraphicsDeviceManager.IsFullScreen = true;
             // Full-screen 1280x720 is requested and applied at once; resizing is disabled.
-            GraphicsDeviceManager.PreferredBackBufferWidth = 1280;
-            GraphicsDeviceManager.PreferredBackBufferHeight = 720;
+            GraphicsDeviceManager.PreferredBackBufferWidth = GameConfig.ScreenWidth;
+            GraphicsDeviceManager.PreferredBackBufferHeight = GameConfig.ScreenHeight;
             GraphicsDeviceManager.PreferMultiSampling = true;
             GraphicsDeviceManager.ApplyChanges();
             Window.AllowUserResizing = false;
@@ -271,8 +271,7 @@ namespace PastRoller
             SunBurn.AddManager(new FPCollisionManager(SunBurn));
             SunBurn.AddManager(new TimeEventManager(SunBurn));
 
-            ParticleSystemManager particleSystemManager = new ParticleSystemManager(SunBurn);
-            SunBurn.AddManager(particleSystemManager);
+            SunBurn.AddManager(new ParticleSystemManager(SunBurn));
         }
 
         public void UpdateSunBurn()
@@ -310,8 +309,7 @@ namespace PastRoller
             }
             catch (Exception e)
             {
-                var msg = e.Message;
-                Console.Out.WriteLine("error " + msg);
+                Console.Out.WriteLine("error " + e.Message);
             }
         }
 
@@ -366,15 +364,15 @@ namespace PastRoller
             if (PlayerInput != null)
             {
                 // Both motors at half strength for 200 ms.
-                PlayerInput.AddVibration(new Vibration(Vibration.Motor.LeftMotor, 0.5f, 200));
-                PlayerInput.AddVibration(new Vibration(Vibration.Motor.RightMotor, 0.5f, 200));
+                PlayerInput.AddVibration(new Vibration(Vibration.Motor.LeftMotor, HUDConfig.buttonVibrationFrequency, HUDConfig.buttonVibrationDuration));
+                PlayerInput.AddVibration(new Vibration(Vibration.Motor.RightMotor, HUDConfig.buttonVibrationFrequency, HUDConfig.buttonVibrationDuration));
             }
         }
 
         public void LoadBackup()
         {
             // Loaded when either save file exists; with neither, both keep their defaults.
-            if (Storage.SharedDevice.FileExists("SaveGame", "SaveGame.sav") || Storage.SharedDevice.FileExists(SaveConfig.SaveConfigContainerName, SaveConfig.SaveConfigFileName))
+            if (Storage.SharedDevice.FileExists(SaveGame.SaveGameContainerName, SaveGame.SaveGameFileName) || Storage.SharedDevice.FileExists(SaveConfig.SaveConfigContainerName, SaveConfig.SaveConfigFileName))
             {
                 SaveGame.Load();
                 SaveConfig.Load();

@@ -85,8 +85,8 @@ namespace PastRoller
             // Garbage collect before I keep everything in memory
             GC.Collect();
 
-            ((GameApplication)(object)Application).updateInputMapping(GameApplication.InputMappingType.Menu);
-            ((GameApplication)(object)Application).PlayMainThemeSong();
+            ((GameApplication)Application).updateInputMapping(GameApplication.InputMappingType.Menu);
+            ((GameApplication)Application).PlayMainThemeSong();
 
             // Layers are added back to front: background, press-start prompt, menu, log-off
             // message, then button hints on top.
@@ -199,9 +199,9 @@ namespace PastRoller
             {
                 // Levels 0 and 5 go through a narration state first; all other levels load
                 // straight into play.
-                if (level == 0 || level == 5)
+                if (level == GameConfig.INTRO_LEVEL || level == GameConfig.OUTRO_LEVEL)
                 {
-                    Application.LoadGameState(new NarrationGameState(Application, level, 2, false, difficulty, speedUp), new LevelLoadingGameState(Application, level));
+                    Application.LoadGameState(new NarrationGameState(Application, level, GameConfig.DEFAULT_LIFE, false, difficulty, speedUp), new LevelLoadingGameState(Application, level));
                 }
                 else
                 {

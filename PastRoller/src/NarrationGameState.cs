@@ -37,11 +37,11 @@ namespace PastRoller
             _life = life;
             // Five lives count as a perfect run; in levels 1 to 4 only a perfect run shows the
             // slides after the first.
-            _isPerfectLife = (_life == 5);
+            _isPerfectLife = (_life == GameConfig.MAX_LIFE);
             _standalone = standalone;
             // Levels 1 to 4 are play levels; 0 comes before level 1, 5 follows level 4, and
-            // int.MinValue returns to the main menu.
-            _isLevelGameState = (1 <= level && level <= 4);
+            // NONE_LEVEL returns to the main menu.
+            _isLevelGameState = (1 <= level && level <= GameConfig.MAX_LEVEL);
             _narrationSlides = new List<NarrationSlide>();
             _transitionLayers = new List<NarrationLayer>();
             narrationInProcessing = false;
@@ -127,7 +127,7 @@ namespace PastRoller
                 }
 
                 // Level 5 is reached only after level 4's slides, so it marks the end of the game.
-                if (this.Level == 5)
+                if (this.Level == GameConfig.OUTRO_LEVEL)
                 {
                     // On a déverrouillé le mode Plus grace à la fin du Niveau 4
                     SaveGame save = ((GameApplication)Application).SaveGame;
@@ -145,32 +145,32 @@ namespace PastRoller
                 {
                     // Life is passed only to the level 5 narration state; play states take no life
                     // value.
-                    int life = 2;
+                    int life = GameConfig.DEFAULT_LIFE;
                     int lv = 1;
-                    if (this.Level == 0)
+                    if (this.Level == GameConfig.INTRO_LEVEL)
                     {
                         Application.LoadGameState(new PlayGameState(Application, lv, _difficulty, SpeedUp),
                             new LevelLoadingGameState(Application, 1));
                     }
-                    else if (1 <= this.Level && this.Level < 4)
+                    else if (1 <= this.Level && this.Level < GameConfig.MAX_LEVEL)
                     {
                         lv = this.Level + 1;
                         Application.LoadGameState(new PlayGameState(Application, lv, _difficulty, SpeedUp),
                             new LevelLoadingGameState(Application, lv));
                     }
-                    else if (this.Level == 4)
+                    else if (this.Level == GameConfig.MAX_LEVEL)
                     {
-                        lv = 5;
-                        life = 2;
+                        lv = GameConfig.OUTRO_LEVEL;
+                        life = GameConfig.DEFAULT_LIFE;
                         // Level 4 leads into another narration state for level 5 rather than into
                         // play.
                         Application.LoadGameState(new NarrationGameState(Application, lv, life, false, _difficulty, SpeedUp),
                             new LevelLoadingGameState(Application, this.Level));
                     }
-                    else if (this.Level == int.MinValue)
+                    else if (this.Level == GameConfig.NONE_LEVEL)
                     {
                         Application.LoadGameState(new MainMenuGameState(Application, _onReturnToMainMenuSkipPressStart, false),
-                            new LevelLoadingGameState(Application, -1));
+                            new LevelLoadingGameState(Application, GameConfig.MAIN_MENU));
                     }
                 }
             });
@@ -284,7 +284,7 @@ namespace PastRoller
             {
                 // Only the first slide of levels 1 to 4 shows the speed-up text; counter only
                 // advances while the level check passes.
-                bool showSpeedUpText = (1 <= Level && Level <= 4) && (counter++ == 0);
+                bool showSpeedUpText = (1 <= Level && Level <= GameConfig.MAX_LEVEL) && (counter++ == 0);
 
                 var transitionLayer = new NarrationLayer(this, Level, _life, slide, showSpeedUpText);
                 this._transitionLayers.Add(transitionLayer);

@@ -339,8 +339,8 @@ namespace PastRoller
                 this.GameApplication.ClearManagers();
 
                 // Only levels 1 to 4 chain to another level, and only with lives left;
-                // int.MinValue marks a return to the main menu.
-                if (Level >= 1 && Level <= 4)
+                // NONE_LEVEL marks a return to the main menu.
+                if (Level >= 1 && Level <= GameConfig.MAX_LEVEL)
                 {   // narration level
                     if (lives > 0)
                         base.Application.LoadGameState(
@@ -348,11 +348,11 @@ namespace PastRoller
                             new LevelLoadingGameState(base.Application, Level)
                         );
                 }
-                else if (Level == int.MinValue)
+                else if (Level == GameConfig.NONE_LEVEL)
                 {   // back to main menu.
                     base.Application.LoadGameState(
                         new MainMenuGameState(base.Application, this._onReturnToMainMenuSkipPressStart, false), 
-                        new LevelLoadingGameState(base.Application, -1)
+                        new LevelLoadingGameState(base.Application, GameConfig.MAIN_MENU)
                     );
                 }
             });
@@ -384,8 +384,7 @@ namespace PastRoller
                 // spawn point.
                 if (!this._isLogOffDuringLoading && !this._isLogOff && this.IsLoadingComplete)
                 {
-                    Vector3 spawnPoint = this.SpawnPoint;
-                    this.PlayerBall.World = Matrix.CreateTranslation(spawnPoint);
+                    this.PlayerBall.World = Matrix.CreateTranslation(this.SpawnPoint);
 
                     var pos = this.PlayerBall.World.Translation;
 
@@ -515,10 +514,9 @@ namespace PastRoller
                 this.PlayerBall.IsMoving = false;
 
                 // move the player to its initial position
-                Vector3 spawnPoint = this.SpawnPoint;
                 // Back to the spawn point, and the time events and markers are reset so nothing
                 // carries over into the new session.
-                this.PlayerBall.World = Matrix.CreateTranslation(spawnPoint);
+                this.PlayerBall.World = Matrix.CreateTranslation(this.SpawnPoint);
 
                 // we remove all messages left in the markers.
                 Application.SunBurn.GetManager<PastRoller.Managers.TimeEventManager>(true).Reset();

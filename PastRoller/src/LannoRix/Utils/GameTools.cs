@@ -15,13 +15,13 @@ namespace LannoRix.Utils
         /// </summary>
         public static string LevelNameFactory(int level)
         { 
-            if(1<=level && level<=4)
+            if(1<=level && level<=GameConfig.MAX_LEVEL)
                 return "Level_" + level;
-            else if(level==0)
+            else if(level==GameConfig.INTRO_LEVEL)
                 return "Level_Intro";
-            else if(level==5)
+            else if(level==GameConfig.OUTRO_LEVEL)
                 return "Level_Outro";
-            else if (level == 6)
+            else if (level == GameConfig.CREDITS_LEVEL)
                 return "Level_Credits";
             else
                 throw new Exception("Unknown level");

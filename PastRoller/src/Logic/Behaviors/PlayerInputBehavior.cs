@@ -24,7 +24,7 @@ namespace PastRoller.Logic.Behaviors
         private ButttonStack buttonStack;
         private float buttonStackExpirationTime;
 
-        private float inputGap = 0.2f;
+        private float inputGap = PlayerConfig.InputGap;
         public PlayerInputBehavior(int level)
         {
             // The buffer window gets shorter as SpeedUp grows, e.g. 0.2 s at SpeedUp 2 becomes 0.1
