@@ -88,7 +88,7 @@ namespace PastRoller.Layers
             }
             _spriteRenderer.Begin();
             // Width is fixed at 1280 pixels, while height follows the viewport.
-            _spriteRenderer.Draw(_backgroundTexture, new Rectangle(0, 0, 1280, _spriteRenderer.GraphicsDevice.Viewport.Height), Color.White);
+            _spriteRenderer.Draw(_backgroundTexture, new Rectangle(0, 0, GameConfig.ScreenWidth, _spriteRenderer.GraphicsDevice.Viewport.Height), Color.White);
             _spriteRenderer.End();
         }
     }

@@ -95,7 +95,7 @@ namespace PastRoller.Layers
     
             this._spriteRenderer.Begin();
             // Full 1280 width, with the height taken from the viewport.
-            this._spriteRenderer.Draw(this._backgroundTexture, new Rectangle(0, 0, 1280, this._spriteRenderer.GraphicsDevice.Viewport.Height), Color.White);
+            this._spriteRenderer.Draw(this._backgroundTexture, new Rectangle(0, 0, GameConfig.ScreenWidth, this._spriteRenderer.GraphicsDevice.Viewport.Height), Color.White);
             this._spriteRenderer.End();
         }
 

@@ -127,7 +127,7 @@ namespace PastRoller.Layers
             {
                 // Centering on a 1280 wide layout, e.g. a 400 pixel text gives X = (1280 - 400) /
                 // 2 = 440.
-                this._customText.X = (1280 - (int)(this._customText.Font.MeasureString(this._customText.Text).X * 1)) / 2;
+                this._customText.X = (GameConfig.ScreenWidth - (int)(this._customText.Font.MeasureString(this._customText.Text).X * GameTools.Scale)) / 2;
             }
 
             GameState.Application.GraphicsDevice.Clear(ClearOptions.Target | ClearOptions.DepthBuffer | ClearOptions.Stencil, Color.Black, 0, 0);
@@ -167,7 +167,7 @@ namespace PastRoller.Layers
                     if (this._customTextIndex <= this._maxTextIndex)
                     {
                         this._customText.Text = this.customTexts[_customTextIndex];
-                        this._customText.X = (1280 - (int)(this._customText.Font.MeasureString(this._customText.Text).X * 1)) / 2;
+                        this._customText.X = (GameConfig.ScreenWidth - (int)(this._customText.Font.MeasureString(this._customText.Text).X * GameTools.Scale)) / 2;
                         this._customText.Invalidate();
                     }
                     else
@@ -176,7 +176,7 @@ namespace PastRoller.Layers
                         // loading lasts.
                         this._customTextIndex = 0;
                         this._customText.Text = this.customTexts[_customTextIndex];
-                        this._customText.X = (1280 - (int)(this._customText.Font.MeasureString(this._customText.Text).X * 1)) / 2;
+                        this._customText.X = (GameConfig.ScreenWidth - (int)(this._customText.Font.MeasureString(this._customText.Text).X * GameTools.Scale)) / 2;
                         this._customText.Invalidate();
                     }
 

@@ -10,6 +10,7 @@ using Microsoft.Xna.Framework.Input;
 using PastRollerSharedContent;
 using System.Text.RegularExpressions;
 using PastRoller.Game;
+using LannoRix.Utils;
 
 namespace PastRoller.Layers
 {
@@ -68,7 +69,7 @@ namespace PastRoller.Layers
 
             // A starting life of exactly 5 counts as perfect, and a perfect run is never charged a
             // life in Next.
-            _isPerfectLife = _life == 5;
+            _isPerfectLife = _life == GameConfig.MAX_LIFE;
 
             this.slide = slide;
             
@@ -159,7 +160,7 @@ namespace PastRoller.Layers
 
                 if (nextTextExists)
                 {
-                    float fadeTime = 0.5f;
+                    float fadeTime = NarrationConfig.narrationGapTime;
                     FadeOut(fadeTime);
 
                     // The text is swapped only after the fade-out finishes, so the old text keeps
@@ -283,8 +284,8 @@ namespace PastRoller.Layers
                     // slide.image.height is a percentage of a 720-pixel screen: 50 gives 360
                     // pixels. The source rectangle at imagePos is the same size, so the crop is
                     // drawn 1:1 at 1280 wide.
-                    int height = 720 * slide.image.height / 100;
-                    _spriteRenderer.Draw(_backgroundTexture, new Rectangle(0, 0, 1280, height), new Nullable<Rectangle>(new Rectangle((int)imagePos.X, (int)imagePos.Y, 1280, 720 * slide.image.height / 100)), Color.White);
+                    int height = GameConfig.ScreenHeight * slide.image.height / 100;
+                    _spriteRenderer.Draw(_backgroundTexture, new Rectangle(0, 0, GameConfig.ScreenWidth, height), new Rectangle((int)imagePos.X, (int)imagePos.Y, GameConfig.ScreenWidth, height), Color.White);
                 }
 
                 if (currentNarrationText != null && !string.IsNullOrEmpty(currentNarrationText.text))
@@ -298,10 +299,9 @@ namespace PastRoller.Layers
 
                 if (_showNarrationIndex && _currentNarrationIndex > 0)
                 {
-                    int x = 1280;
                     string text = _currentNarrationIndex + " / 5";
 
-                    _spriteRenderer.DrawString(_defaultFont, text, new Vector2(x - 130, 30), Color.White, 0f, new Vector2(0, 0), new Vector2(1, 1), SpriteEffects.None, 0f);
+                    _spriteRenderer.DrawString(_defaultFont, text, new Vector2(GameConfig.ScreenWidth + NarrationConfig.narrationCounterX, NarrationConfig.narrationCounterY), Color.White, 0f, new Vector2(0, 0), new Vector2(1, 1), SpriteEffects.None, 0f);
                 }
 
                 _spriteRenderer.End();
@@ -322,7 +322,7 @@ namespace PastRoller.Layers
                 foreach (string splittedTextPart in splittedText)
                 {
                     string cleanedLine = NarrationLayer.CleanFormattedText(splittedTextPart);
-                    Vector2 position2 = position + new Vector2((1280 - (fonts["default"].MeasureString(cleanedLine).X * 1)) / 2, line * 20 * 1);
+                    Vector2 position2 = position + new Vector2((GameConfig.ScreenWidth - (fonts["default"].MeasureString(cleanedLine).X * GameTools.Scale)) / 2, line * 20 * GameTools.Scale);
                     NarrationLayer.DrawTextLine(spriteBatch, fonts["default"], splittedTextPart, position2, color, fonts, alpha);
 
                     line++;
@@ -331,7 +331,7 @@ namespace PastRoller.Layers
             else
             {
                 string cleanedText = NarrationLayer.CleanFormattedText(text);
-                Vector2 position2 = position + new Vector2((1280 - (fonts["default"].MeasureString(cleanedText).X * 1)) / 2, 0);
+                Vector2 position2 = position + new Vector2((GameConfig.ScreenWidth - (fonts["default"].MeasureString(cleanedText).X * GameTools.Scale)) / 2, 0);
                 NarrationLayer.DrawTextLine(spriteBatch, fonts["default"], text, position2, color, fonts, alpha);
             }
         }
@@ -366,8 +366,8 @@ namespace PastRoller.Layers
                     string cleanedS2 = NarrationLayer.CleanFormattedText(s2);
 
                     NarrationLayer.DrawTextLine(spriteBatch, font, s1, position, color, fonts, alpha);
-                    NarrationLayer.DrawTextLine(spriteBatch, font, s2, position + new Vector2(font.MeasureString(cleanedS1).X * 1, 0), PastRoller.Game.ColorExtensions.ToColor(colorString), fonts, alpha);
-                    NarrationLayer.DrawTextLine(spriteBatch, font, s3, position + new Vector2(font.MeasureString(cleanedS1 + cleanedS2).X * 1, 0), color, fonts, alpha);
+                    NarrationLayer.DrawTextLine(spriteBatch, font, s2, position + new Vector2(font.MeasureString(cleanedS1).X * GameTools.Scale, 0), PastRoller.Game.ColorExtensions.ToColor(colorString), fonts, alpha);
+                    NarrationLayer.DrawTextLine(spriteBatch, font, s3, position + new Vector2(font.MeasureString(cleanedS1 + cleanedS2).X * GameTools.Scale, 0), color, fonts, alpha);
                 }
                 else
                 {
@@ -391,8 +391,8 @@ namespace PastRoller.Layers
                     NarrationLayer.DrawTextLine(spriteBatch, font, s1, position, color, fonts, alpha);
                     // The bold part is drawn in the bold font, and the text after it is offset by
                     // the bold part's width in that font.
-                    NarrationLayer.DrawTextLine(spriteBatch, fonts["b"], s2, position + new Vector2(font.MeasureString(cleanedS1).X * 1, 0), color, fonts, alpha);
-                    NarrationLayer.DrawTextLine(spriteBatch, font, s3, position + new Vector2((font.MeasureString(cleanedS1).X + fonts["b"].MeasureString(cleanedS2).X) * 1, 0), color, fonts, alpha);
+                    NarrationLayer.DrawTextLine(spriteBatch, fonts["b"], s2, position + new Vector2(font.MeasureString(cleanedS1).X * GameTools.Scale, 0), color, fonts, alpha);
+                    NarrationLayer.DrawTextLine(spriteBatch, font, s3, position + new Vector2((font.MeasureString(cleanedS1).X + fonts["b"].MeasureString(cleanedS2).X) * GameTools.Scale, 0), color, fonts, alpha);
                 }
                 else
                 {

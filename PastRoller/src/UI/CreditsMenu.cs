@@ -96,7 +96,7 @@ namespace PastRoller.UI
                     // Lines are 25 * Scale pixels apart and start just below a 720 pixel screen.
                     // With Scale 1, the first entry is at 720 and the next entry starts at 770,
                     // because of the extra blank line added after each entry.
-                    int y = 720 + (int)(nb * 25 * GameTools.Scale);
+                    int y = GameConfig.ScreenHeight + (int)(nb * 25 * GameTools.Scale);
                     _positions.Add(y);
                     _labels.Add(new Label("Fonts/04b03b", subStrings[j])
                     {
@@ -217,13 +217,13 @@ namespace PastRoller.UI
                 {
                     for (int i = 0; i < _labels.Count; i++)
                     {
-                        _labels[i].Y -= (int)1 * 2;
+                        _labels[i].Y -= (int)GameTools.Scale * 2;
                     }
-                    _pmImage.Y -= (int)1 * 2;
-                    _ciriusImage.Y -= (int)1 * 2;
-                    _igfImage.Y -= (int)1 * 2;
-                    _sunBurnImage.Y -= (int)1 * 2;
-                    _bepuPhysicsImage.Y -= (int)1 * 2;
+                    _pmImage.Y -= (int)GameTools.Scale * 2;
+                    _ciriusImage.Y -= (int)GameTools.Scale * 2;
+                    _igfImage.Y -= (int)GameTools.Scale * 2;
+                    _sunBurnImage.Y -= (int)GameTools.Scale * 2;
+                    _bepuPhysicsImage.Y -= (int)GameTools.Scale * 2;
                     
                     if (_labels[_labels.Count - 1].Y < -25)
                     {

@@ -89,30 +89,30 @@ namespace PastRoller.UI
             };
             Add(_scoringBackgroundImage);            
             
-			_newRecordLabel = new Label("Fonts/04b03b", GameTools.localize("NEW RECORD")) { IsVisible = false, Scale = new Vector2(1.0f, 1.0f), X = 333, Y = 320 };
+			_newRecordLabel = new Label("Fonts/04b03b", GameTools.localize("NEW RECORD")) { IsVisible = false, Scale = new Vector2(1.0f, 1.0f), X = HUDConfig.newRecordX, Y = HUDConfig.newRecordY };
             Add(_newRecordLabel);
             
-            _missResultLabel = new Label("Fonts/04b03b", "") { IsVisible = false, Scale = new Vector2(1.0f, 1.0f), X = 1075, Y = 579 };
+            _missResultLabel = new Label("Fonts/04b03b", "") { IsVisible = false, Scale = new Vector2(1.0f, 1.0f), X = HUDConfig.missResultX, Y = HUDConfig.missResultY };
             Add(_missResultLabel);
 			
-            _earlyResultLabel = new Label("Fonts/04b03b", "") { IsVisible = false, Scale = new Vector2(1.0f, 1.0f), X = 436, Y = 579 };
+            _earlyResultLabel = new Label("Fonts/04b03b", "") { IsVisible = false, Scale = new Vector2(1.0f, 1.0f), X = HUDConfig.earlyResultX, Y = HUDConfig.earlyResultY };
             Add(_earlyResultLabel);
 			
-            _lateResultLabel = new Label("Fonts/04b03b", "") { IsVisible = false, Scale = new Vector2(1.0f, 1.0f), X = 769, Y = 579 };
+            _lateResultLabel = new Label("Fonts/04b03b", "") { IsVisible = false, Scale = new Vector2(1.0f, 1.0f), X = HUDConfig.lateResultX, Y = HUDConfig.lateResultY };
             Add(_lateResultLabel);
 			
-            _perfectResultLabel = new Label("Fonts/04b03b", "") { IsVisible = false, Scale = new Vector2(1.0f, 1.0f), X = 130, Y = 579 };
+            _perfectResultLabel = new Label("Fonts/04b03b", "") { IsVisible = false, Scale = new Vector2(1.0f, 1.0f), X = HUDConfig.perfectResultX, Y = HUDConfig.perfectResultY };
             Add(_perfectResultLabel);
 			
-            _percentageResultLabel = new Label("Fonts/04b03b", "") { IsVisible = false, Scale = new Vector2(1.0f, 1.0f), X = 704, Y = 320 };
+            _percentageResultLabel = new Label("Fonts/04b03b", "") { IsVisible = false, Scale = new Vector2(1.0f, 1.0f), X = HUDConfig.synchronicityResultX, Y = HUDConfig.synchronicityResultY };
             Add(_percentageResultLabel);
 			
             _scoreBackground = new Image("Textures/UI/ScoreBG")
             {
                 IsVisible = false,
                 Scale = new Vector2(1, 1),
-                X = 25,									// 8 + 17
-                Y = 27,
+                X = HUDConfig.scoreBgX,									// 8 + 17
+                Y = HUDConfig.scoreBgY,
             };	
 			
 			Add(_scoreBackground);
@@ -121,27 +121,27 @@ namespace PastRoller.UI
             {
                 IsVisible = false,
                 Scale = originalScale,
-                X = 50,
-                Y = 75,
+                X = HUDConfig.scoreTotalX,
+                Y = HUDConfig.scoreTotalY,
             };
 
             Add(_pointsLabel);
             
-            _livePointsLabel = new Label("Fonts/04b03b", "") { IsVisible = false, Scale = new Vector2(1.0f, 1.0f), X = 1050, Y = 370 };
+            _livePointsLabel = new Label("Fonts/04b03b", "") { IsVisible = false, Scale = new Vector2(1.0f, 1.0f), X = GameConfig.ScreenWidth + HUDConfig.scoreCurrentX, Y = HUDConfig.scoreCurrentY };
             Add(_livePointsLabel);
             
-            _livesImages = new AnimatedImage[5];
-			_livesEmptyImages = new Image[5];
+            _livesImages = new AnimatedImage[GameConfig.MAX_LIFE];
+			_livesEmptyImages = new Image[GameConfig.MAX_LIFE];
 			
-			for(int i = 0; i < 5; ++i)
+			for(int i = 0; i < GameConfig.MAX_LIFE; ++i)
 			{
 	            _livesImages[i] = new AnimatedImage("Textures/UI/heartfull_anime", AnimatedImage.Orientation.horizontal, 5, 10, true)
 	            {
 	                IsVisible = false,
-					X = i*-80 + 1280 + -203,
-					Y = 55,
+					X = i * -HUDConfig.hearthSpacing + GameConfig.ScreenWidth + HUDConfig.hearthX,
+					Y = HUDConfig.hearthY,
 	                
-	                Scale = new Vector2(0.6f, 0.6f),
+	                Scale = new Vector2(HUDConfig.hearthScale, HUDConfig.hearthScale),
 	            };
 	            
 	            Add(_livesImages[i]);
@@ -149,10 +149,10 @@ namespace PastRoller.UI
 	            _livesEmptyImages[i] = new Image("Textures/UI/heartempty")
 				{
 					IsVisible = false,
-	                X = i*-80 + 1280 + -203,
-					Y = 55,
+	                X = i * -HUDConfig.hearthSpacing + GameConfig.ScreenWidth + HUDConfig.hearthX,
+					Y = HUDConfig.hearthY,
 					
-					Scale = new Vector2(0.6f, 0.6f),
+					Scale = new Vector2(HUDConfig.hearthScale, HUDConfig.hearthScale),
 				};
 				
 				Add(_livesEmptyImages[i]);
@@ -160,14 +160,14 @@ namespace PastRoller.UI
             
             // This is only the last value the display knows about. Lives are not shown until a
             // player value differs from it or ActivateHUD runs.
-            currentLives = 2;
+            currentLives = GameConfig.DEFAULT_LIFE;
             
             _gauge = new AnimatedImage("Textures/UI/gauge", AnimatedImage.Orientation.horizontal, 6, 6, false)
             {
                 IsVisible = false,
                 Scale = new Vector2(1, 1),
-                X = 1143,
-                Y = 22,
+                X = GameConfig.ScreenWidth + HUDConfig.harmonyX,
+                Y = HUDConfig.harmonyY,
             };
             
             Add(_gauge);
@@ -180,8 +180,8 @@ namespace PastRoller.UI
             {
                 IsVisible = false,
                 Scale = new Vector2(1, 1),
-                X = 730,
-                Y = 250,
+                X = GameConfig.ScreenWidth + HUDConfig.scoreMessageX,
+                Y = HUDConfig.scoreMessageY,
             };		
 			
 			Add(_feedImages[Marker.MarkerState.Miss]);
@@ -190,8 +190,8 @@ namespace PastRoller.UI
             {
                 IsVisible = false,
                 Scale = new Vector2(1, 1),
-                X = 730,
-                Y = 250,
+                X = GameConfig.ScreenWidth + HUDConfig.scoreMessageX,
+                Y = HUDConfig.scoreMessageY,
             };	
 			
 			Add(_feedImages[Marker.MarkerState.Early]);			
@@ -200,8 +200,8 @@ namespace PastRoller.UI
             {
                 IsVisible = false,
                 Scale = new Vector2(1, 1),
-                X = 730,
-                Y = 250,
+                X = GameConfig.ScreenWidth + HUDConfig.scoreMessageX,
+                Y = HUDConfig.scoreMessageY,
             };	
 			
 			Add(_feedImages[Marker.MarkerState.Late]);		
@@ -210,8 +210,8 @@ namespace PastRoller.UI
             {
                 IsVisible = false,
                 Scale = new Vector2(1, 1),
-                X = 730,
-                Y = 250,
+                X = GameConfig.ScreenWidth + HUDConfig.scoreMessageX,
+                Y = HUDConfig.scoreMessageY,
             };	
 			
 			Add(_feedImages[Marker.MarkerState.Perfect]);	
@@ -242,7 +242,7 @@ namespace PastRoller.UI
 			_narrationCountLabel = new Label("Fonts/04b03b", "0") { IsVisible = false, Scale = new Vector2(1.0f, 1.0f), X = 628, Y = 390 };
             Add(_narrationCountLabel);  
 						
-			_zeroLivesLabel = new Label("Fonts/04b03b", "0") { IsVisible = false, Scale = new Vector2(1.0f, 1.0f), X = 57, Y = 480 };
+			_zeroLivesLabel = new Label("Fonts/04b03b", "0") { IsVisible = false, Scale = new Vector2(1.0f, 1.0f), X = HUDConfig.needOneHeartX, Y = HUDConfig.needOneHeartY };
             _zeroLivesLabel.Text = GameTools.localize("YOU NEED AT LEAST 1 HEART TO TRAVEL TO THE NEXT ERA");
             Add(_zeroLivesLabel);
 
@@ -278,7 +278,7 @@ namespace PastRoller.UI
             _perfectResultLabel.IsVisible = false;
             _percentageResultLabel.IsVisible = false;
 
-            for(int i = 0; i < 5; ++i)
+            for(int i = 0; i < GameConfig.MAX_LIFE; ++i)
 			{
 	            _livesImages[i].IsVisible = false;
 				_livesEmptyImages[i].IsVisible = false;
@@ -329,7 +329,7 @@ namespace PastRoller.UI
 		/// </summary>
 		private void ShowLifes(bool value, int life)
 		{
-            for(int i = 0; i < 5; ++i)
+            for(int i = 0; i < GameConfig.MAX_LIFE; ++i)
 			{
 	            _livesImages[i].IsVisible = value && i < life;
 				_livesEmptyImages[i].IsVisible = value && i >= life;
@@ -361,8 +361,8 @@ namespace PastRoller.UI
 			
 			// Moves the points label back to its HUD position in case ActivateScoring has moved
 			// it.
-			_pointsLabel.X = 50;
-			_pointsLabel.Y = 75;
+			_pointsLabel.X = HUDConfig.scoreTotalX;
+			_pointsLabel.Y = HUDConfig.scoreTotalY;
 		}
 		
 		public void ActivateLevelTitle()
@@ -407,8 +407,8 @@ namespace PastRoller.UI
 			
 			// The same points label is used by the HUD and by the scoring page, so each activation
 			// sets its own position.
-			_pointsLabel.X = 55;
-			_pointsLabel.Y = 320;
+			_pointsLabel.X = HUDConfig.endLevelScoreTotalX;
+			_pointsLabel.Y = HUDConfig.endLevelScoreTotalY;
 			
 			var markerMgr = Application.SunBurn.GetManager<Managers.MarkerManager>(true);
 			var markers = markerMgr.GetMarkers();
@@ -527,7 +527,7 @@ namespace PastRoller.UI
 			catalogue.Add(_perfectResultLabel);
 			catalogue.Add(_percentageResultLabel);
 			
-			for (int i = 0; i < 5; ++i)
+			for (int i = 0; i < GameConfig.MAX_LIFE; ++i)
 			{
 				catalogue.Add(_livesImages[i]);
 				catalogue.Add(_livesEmptyImages[i]);
@@ -544,7 +544,7 @@ namespace PastRoller.UI
 			// The level title, splash and their labels are registered for loading only for levels
 			// 1 to 4.
 			if(1 <= level &&
-				level <= 4)
+				level <= GameConfig.MAX_LEVEL)
 			{
 				catalogue.Add(_levelTitle);				
 				catalogue.Add(_narrationStartImage);
@@ -565,7 +565,7 @@ namespace PastRoller.UI
 			if(_livePointsLabel.IsVisible)
 			{
 				_livePointsElapsedTime += (float)gameTime.ElapsedGameTime.TotalSeconds;
-				if(_livePointsElapsedTime >= 0.5f)//0.5 sec
+				if(_livePointsElapsedTime >= HUDConfig.scoreCurrentTime)
 				{
 					_livePointsLabel.IsVisible = false;
 				}

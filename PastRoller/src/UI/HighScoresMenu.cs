@@ -57,15 +57,15 @@ namespace PastRoller.UI
             // Starts fully transparent, so something else must raise Alpha for the screen to show.
             Alpha = 0;
 
-            _levelButtons = new HighScoresMenuButton[4];
+            _levelButtons = new HighScoresMenuButton[GameConfig.MAX_LEVEL];
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < GameConfig.MAX_LEVEL; i++)
             {
                 _levelButtons[i] = new HighScoresMenuButton(GameTools.localize("LEVEL ") + (i+1))
                 {
                     Scale = new Vector2(1, 1),
-                    X = 43 + (250 * i),
-                    Y = 150
+                    X = HUDConfig.hightscoreLevelX + (HUDConfig.hightscoreLevelSpacing * i),
+                    Y = HUDConfig.hightscoreLevelY
                 };
                 // The right and left stick handlers slide the view between levels, so only these
                 // handlers respond while the buttons' own clicks do nothing.
@@ -74,18 +74,18 @@ namespace PastRoller.UI
                 Add(_levelButtons[i]);
             }
 
-            _levelImages = new Image[4];
-            _levelImagesUnlocked = new Image[4];
+            _levelImages = new Image[GameConfig.MAX_LEVEL];
+            _levelImagesUnlocked = new Image[GameConfig.MAX_LEVEL];
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < GameConfig.MAX_LEVEL; i++)
             {
                 // The images are placed 1300 px apart, which equals the distance the slide moves,
                 // so exactly one level image sits in view at a time.
                 _levelImages[i] = new Image("Textures/UI/LannoRix_Level_Locked")
                 { 
                     Scale = new Vector2(1, 1), 
-                    X = 50 + (1300 * i),
-                    Y = 260
+                    X = HUDConfig.hightscoreLevelImageX + (HUDConfig.hightscoreLevelImageSpacing * i),
+                    Y = HUDConfig.hightscoreLevelImageY
                 };
 
                 // The unlocked image sits at the same spot as the locked one and starts hidden;
@@ -94,8 +94,8 @@ namespace PastRoller.UI
                 {
                     IsVisible = false,
                     Scale = new Vector2(1, 1),
-                    X = 50 + (1300 * i),
-                    Y = 260
+                    X = HUDConfig.hightscoreLevelImageX + (HUDConfig.hightscoreLevelImageSpacing * i),
+                    Y = HUDConfig.hightscoreLevelImageY
                 };
                 Add(_levelImages[i]); 
                 Add(_levelImagesUnlocked[i]);
@@ -187,7 +187,7 @@ namespace PastRoller.UI
 
         private void ResetEvents()
         {
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < GameConfig.MAX_LEVEL; i++)
             {
                 _levelButtons[i].InputRight -= OnLevelImageInputRight;
                 _levelButtons[i].InputLeft -= OnLevelImageInputLeft;
@@ -214,7 +214,7 @@ namespace PastRoller.UI
         private void OnLevelImageInput(bool next)
         {
             // Stops at level 1 and at level 4.
-            if ((next && selectedLevel<4) || (!next && selectedLevel>1))
+            if ((next && selectedLevel<GameConfig.MAX_LEVEL) || (!next && selectedLevel>1))
             {
                 // A slide is ignored while another one is running, so positions are always
                 // captured from a resting layout.
@@ -225,9 +225,9 @@ namespace PastRoller.UI
                     selectedLevel += next ? 1 : -1;
                     // Starting X positions are captured once so that each step sets an absolute
                     // offset rather than adding to the last one.
-                    int[] currentLevelPositions = new int[4];
+                    int[] currentLevelPositions = new int[GameConfig.MAX_LEVEL];
 
-                    for (int i = 0; i < 4; i++)
+                    for (int i = 0; i < GameConfig.MAX_LEVEL; i++)
                     {
                         currentLevelPositions[i] = _levelImages[i].X;
                     }
@@ -258,12 +258,12 @@ namespace PastRoller.UI
                     // Moves everything by 0 to 1300 px over 0.15 s. Moving to the next level
                     // shifts things left (negative offset). For example, going from level 1 to 2
                     // moves image 2 from X 1350 to 50.
-                    _levelInterpolator = Interpolator.Create(0, 1300, 0.15f,
+                    _levelInterpolator = Interpolator.Create(0, HUDConfig.hightscoreLevelImageSpacing, 0.15f,
                             delegate(Interpolator step)
                             {
                                 int value = (int)(next? -step.Value : step.Value);
 
-                                for (int i = 0; i < 4; i++)
+                                for (int i = 0; i < GameConfig.MAX_LEVEL; i++)
                                 {
                                     _levelImages[i].X = currentLevelPositions[i] 
                                                              + value;
@@ -319,22 +319,22 @@ namespace PastRoller.UI
                 
             // 1280 / 2 = 640, so rank sits at X 290, score at X 1040, and names are centred on X
             // 715.
-            int columnsStartPos = 1280 / 2;
+            int columnsStartPos = GameConfig.ScreenWidth / 2;
 
-            _rankColumnLabel.X = columnsStartPos - 350;
-            _rankColumnLabel.Y = 260;
-            _nameColumnLabel.X = columnsStartPos + 75 - _nameColumnLabel.Width / 2;
-            _nameColumnLabel.Y = 260;
-            _scoreColumnLabel.X = columnsStartPos + 400;
-            _scoreColumnLabel.Y = 260;
+            _rankColumnLabel.X = columnsStartPos + HUDConfig.rankColumnLabelX;
+            _rankColumnLabel.Y = HUDConfig.hightscoreLeaderboardY;
+            _nameColumnLabel.X = columnsStartPos + HUDConfig.nameColumnLabelX - _nameColumnLabel.Width / 2;
+            _nameColumnLabel.Y = HUDConfig.hightscoreLeaderboardY;
+            _scoreColumnLabel.X = columnsStartPos + HUDConfig.scoreColumnLabelX;
+            _scoreColumnLabel.Y = HUDConfig.hightscoreLeaderboardY;
 
-            _rankPlusColumnLabel.X = columnsStartPos - 350;
+            _rankPlusColumnLabel.X = columnsStartPos + HUDConfig.rankColumnLabelX;
             _rankPlusColumnLabel.Y = 460;
             // The Plus name header is centred using the Normal name header's width; both headers
             // use the same text.
-            _namePlusColumnLabel.X = columnsStartPos + 75 - _nameColumnLabel.Width / 2;
+            _namePlusColumnLabel.X = columnsStartPos + HUDConfig.nameColumnLabelX - _nameColumnLabel.Width / 2;
             _namePlusColumnLabel.Y = 460;
-            _scorePlusColumnLabel.X = columnsStartPos + 400;
+            _scorePlusColumnLabel.X = columnsStartPos + HUDConfig.scoreColumnLabelX;
             _scorePlusColumnLabel.Y = 460;
 
             // The loop count comes from normalItems, but rows 0 to 4 are filled from the Normal
@@ -357,11 +357,11 @@ namespace PastRoller.UI
             {
                 var rankLabel = _rankLabels[i];
 
-                rankLabel.X = columnsStartPos - 350;
+                rankLabel.X = columnsStartPos + HUDConfig.rankColumnLabelX;
                 // Rows are 25 px apart, below the header at 260. The Plus rows get an extra 75 px,
                 // so with a row height h, row 5 sits at 260+125+h+75 = 460+h, just under the Plus
                 // header at 460.
-                rankLabel.Y = 260 + (int)(i * 25 * 1) + rankLabel.Height + (i >= 5 ? 75 : 0);
+                rankLabel.Y = HUDConfig.hightscoreLeaderboardY + (int)(i * 25 * GameTools.Scale) + rankLabel.Height + (i >= 5 ? 75 : 0);
             }
 
             for (int i = 0; i < _nameLabels.Count; i++)
@@ -369,30 +369,29 @@ namespace PastRoller.UI
                 Label nameLabel = _nameLabels[i];
                 // Names are centred on X 715 using the measured text width, because name lengths
                 // vary.
-                nameLabel.X = columnsStartPos + 75 - (int)(nameLabel.Font.MeasureString(nameLabel.Text).X * 1 / 2);
-                nameLabel.Y = 260 + (int)(i * 25 * 1) + nameLabel.Height + (i >= 5 ? 75 : 0);
+                nameLabel.X = columnsStartPos + HUDConfig.nameColumnLabelX - (int)(nameLabel.Font.MeasureString(nameLabel.Text).X * GameTools.Scale / 2);
+                nameLabel.Y = HUDConfig.hightscoreLeaderboardY + (int)(i * 25 * GameTools.Scale) + nameLabel.Height + (i >= 5 ? 75 : 0);
             }
 
             for (int i = 0; i < _scoreLabels.Count; i++)
             {
                 Label scoreLabel = _scoreLabels[i];
-                scoreLabel.X = columnsStartPos + 400;
-                scoreLabel.Y = 260 + (int)(i * 25 * 1) + scoreLabel.Height + (i >= 5 ? 75 : 0);
+                scoreLabel.X = columnsStartPos + HUDConfig.scoreColumnLabelX;
+                scoreLabel.Y = HUDConfig.hightscoreLeaderboardY + (int)(i * 25 * GameTools.Scale) + scoreLabel.Height + (i >= 5 ? 75 : 0);
             }
             UpdateUnlockedLevels();
         }
 
         public void UpdateUnlockedLevels()
         {
-            // Unlocked status always comes from Normal difficulty progress. This local variable
-            // hides the selectedLevel field.
-            int selectedLevel = ((GameApplication)Application.GameState.Application).SaveGame.GetMaxLevel(Difficulty.Normal);
+            // Unlocked status always comes from Normal difficulty progress.
+            int maxLevel = ((GameApplication)Application.GameState.Application).SaveGame.GetMaxLevel(Difficulty.Normal);
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < GameConfig.MAX_LEVEL; i++)
             {
                 // Only ever unlocks images and never relocks them, so an image stays unlocked once
                 // shown.
-                if (i < selectedLevel)
+                if (i < maxLevel)
                 {
                     _levelImages[i].IsVisible = false;
                     _levelImagesUnlocked[i].IsVisible = true;
@@ -410,12 +409,12 @@ namespace PastRoller.UI
         /// </summary>
         public void LoadContent(IContentCatalogue catalogue, ContentManager manager)
         {
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < GameConfig.MAX_LEVEL; i++)
             {
                 catalogue.Add(_levelButtons[i]);
             }
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < GameConfig.MAX_LEVEL; i++)
             {
                 catalogue.Add(_levelImages[i]);
                 catalogue.Add(_levelImagesUnlocked[i]);

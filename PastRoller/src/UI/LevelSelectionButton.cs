@@ -71,7 +71,7 @@ namespace PastRoller.UI
             // Clicks on a locked button do nothing: no sound, no focus change, no base click.
             if (!_locked)
             {
-                ((Screen)Parent).HasFocus = false;
+                Parent.HasFocus = false;
                 ((GameApplication)Application.Instance).SoundAndVibrationOnButtonClick();
                 // Blink and Load only once!
                 // Start it of blinking

@@ -43,7 +43,7 @@ namespace PastRoller.UI
             _playerLogOffTimerLabel.Text = time.ToString();
             // Re-centres on each update because the digit count, and so the width, changes as the
             // countdown runs.
-            _playerLogOffTimerLabel.X = (1280 - _playerLogOffTimerLabel.Width) / 2;
+            _playerLogOffTimerLabel.X = (GameConfig.ScreenWidth - _playerLogOffTimerLabel.Width) / 2;
         }
 
         #region IContentHost Members
@@ -53,7 +53,7 @@ namespace PastRoller.UI
 			catalogue.Add(_backgroundImage);
             // The source is a single pixel, so scaling by 1280x720 stretches it over the full
             // screen.
-            _backgroundImage.Scale = new Vector2(1280f, 720f);
+            _backgroundImage.Scale = new Vector2(GameConfig.ScreenWidth, GameConfig.ScreenHeight);
 
             catalogue.Add(_playerLogOffLabel);
             catalogue.Add(_playerLogOffLabel2);
@@ -61,13 +61,13 @@ namespace PastRoller.UI
 
             // Widths and heights are only known once the fonts are added to the catalogue, so
             // layout must follow those Add calls.
-            _playerLogOffLabel.X = (1280 - _playerLogOffLabel.Width) / 2;
-            _playerLogOffLabel.Y = (720 - _playerLogOffLabel.Height) / 2;
-            _playerLogOffLabel2.X = (1280 - _playerLogOffLabel2.Width) / 2;
+            _playerLogOffLabel.X = (GameConfig.ScreenWidth - _playerLogOffLabel.Width) / 2;
+            _playerLogOffLabel.Y = (GameConfig.ScreenHeight - _playerLogOffLabel.Height) / 2;
+            _playerLogOffLabel2.X = (GameConfig.ScreenWidth - _playerLogOffLabel2.Width) / 2;
             // Lines sit 35 pixels apart below the vertically centred first line, e.g. Y, Y+35,
             // Y+70.
             _playerLogOffLabel2.Y = _playerLogOffLabel.Y + 35;
-            _playerLogOffTimerLabel.X = (1280 - _playerLogOffTimerLabel.Width) / 2;
+            _playerLogOffTimerLabel.X = (GameConfig.ScreenWidth - _playerLogOffTimerLabel.Width) / 2;
             _playerLogOffTimerLabel.Y = _playerLogOffLabel2.Y + 35;
 		}
 

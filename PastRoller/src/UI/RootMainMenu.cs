@@ -286,8 +286,8 @@ namespace PastRoller.UI
             catalogue.Add(_creditsMenu);
             catalogue.Add(_exitMenuItem);
 
-            _storyMenuItem.X = 70; _storyMenuItem.Y = 240;
-            _storyPlusMenuItemUnlocked.X = 70; _storyPlusMenuItemUnlocked.Y = 280;
+            _storyMenuItem.X = MainMenuConfig.mainMenuButtonX; _storyMenuItem.Y = MainMenuConfig.mainMenuStoryY;
+            _storyPlusMenuItemUnlocked.X = MainMenuConfig.mainMenuButtonX; _storyPlusMenuItemUnlocked.Y = MainMenuConfig.mainMenuStoryPlusY;
             // The locked label sits at different coordinates from the unlocked button (138,300
             // against 70,280), so swapping between them moves the Story+ entry on screen.
             _storyPlusMenuItemLocked.X = 138; _storyPlusMenuItemLocked.Y = 300;
@@ -299,11 +299,11 @@ namespace PastRoller.UI
                 _storyPlusMenuItemLocked.IsVisible = true;
             // The layout runs top to bottom with a wider gap before Credits (480) and before the
             // exit entry (600).
-            _highScoresMenuItem.X = 70; _highScoresMenuItem.Y = 340;
-            _controlsMenuItem.X = 70; _controlsMenuItem.Y = 380;
-            _optionsMenuItem.X = 70; _optionsMenuItem.Y = 420;
-            _creditsMenuItem.X = 70; _creditsMenuItem.Y = 480;
-            _exitMenuItem.X = 70; _exitMenuItem.Y = 600;
+            _highScoresMenuItem.X = MainMenuConfig.mainMenuButtonX; _highScoresMenuItem.Y = MainMenuConfig.mainMenuHighscoreY;
+            _controlsMenuItem.X = MainMenuConfig.mainMenuButtonX; _controlsMenuItem.Y = MainMenuConfig.mainMenuControlsY;
+            _optionsMenuItem.X = MainMenuConfig.mainMenuButtonX; _optionsMenuItem.Y = MainMenuConfig.mainMenuOptionsY;
+            _creditsMenuItem.X = MainMenuConfig.mainMenuButtonX; _creditsMenuItem.Y = MainMenuConfig.mainMenuCreditsY;
+            _exitMenuItem.X = MainMenuConfig.mainMenuButtonX; _exitMenuItem.Y = MainMenuConfig.mainMenuExitY;
         }
 
         /// <summary>
