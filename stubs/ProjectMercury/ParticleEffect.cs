@@ -29,11 +29,9 @@ namespace ProjectMercury
     {
         public List<Emitter> Emitters { get; } = new List<Emitter> { new Emitter() };
         public float BoundingRadius { get; set; }
-        public bool Terminated { get; private set; }
 
         public void Terminate()
         {
-            Terminated = true;
         }
     }
 }

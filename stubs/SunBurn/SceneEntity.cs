@@ -126,7 +126,6 @@ namespace SynapseGaming.LightingSystem.Rendering
             set { _world = value; CalculateBounds(); }
         }
 
-        public BoundingBox ObjectBoundingBox { get; private set; }
         public BoundingSphere ObjectBoundingSphere { get; private set; }
         public BoundingBox WorldBoundingBox { get; private set; }
         public BoundingSphere WorldBoundingSphere { get; private set; }
@@ -142,7 +141,6 @@ namespace SynapseGaming.LightingSystem.Rendering
             BoundingBox box = DefaultBoundingBox;
             BoundingSphere sphere = DefaultBoundingSphere;
             CalculateObjectBounds(ref box, ref sphere);
-            ObjectBoundingBox = box;
             ObjectBoundingSphere = sphere;
             WorldBoundingSphere = sphere.Transform(_world);
             Vector3[] corners = box.GetCorners();

@@ -109,8 +109,8 @@ namespace PastRoller.Tests
 
         public static int Gauge(PlayGameState state)
         {
-            object gauge = Seen.Get<object>(Hud(state), "_gauge");
-            return ((Control)gauge).IsVisible ? Seen.Get<int>(gauge, "currentFrame") : -1;
+            Control gauge = Seen.Get<Control>(Hud(state), "_gauge");
+            return gauge.IsVisible ? Seen.Get<int>(gauge, "currentFrame") : -1;
         }
 
         public static string Text(object screen, string label)

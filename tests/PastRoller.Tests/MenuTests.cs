@@ -432,9 +432,9 @@ namespace PastRoller.Tests
             Load(state, level);
             var pages = PageThrough(state);
             // The intro shows every text; a level shows one text per heart kept, with the heart counter.
-            var texts = AllTexts(state).Take(level == 0 ? 99 : hearts).ToList();
+            var texts = AllTexts(state).Take(level == GameConfig.INTRO_LEVEL ? 99 : hearts).ToList();
             Assert.Equal(texts, pages.Select(p => p.Text));
-            Assert.Equal(texts.Select((t, i) => level == 0 ? 0 : hearts - i), pages.Select(p => p.Hearts));
+            Assert.Equal(texts.Select((t, i) => level == GameConfig.INTRO_LEVEL ? 0 : hearts - i), pages.Select(p => p.Hearts));
             var next = Assert.IsType<PlayGameState>(Application.GameState);
             Assert.Equal(nextLevel, next.Level);
             F.PlayUntil(() => next.IsLoadingComplete);

@@ -1,5 +1,5 @@
 // Stand-in for the Indiefreaks framework's game states and content hosts: a state holds layers and
-// the content hosts it pre-loads with its own content manager; the application loads them a few
+// the content hosts it pre-loads with its own content manager; the application loads them one
 // per frame, then raises LoadingCompleted. A catalogue loads a host at once.
 using System;
 using System.Collections.Generic;

@@ -19,11 +19,9 @@ namespace Indiefreaks.Xna.Rendering.Particles
     {
         public ParticleSystem(string path)
         {
-            Path = path;
             Effect = new ParticleEffect();
         }
 
-        public string Path { get; private set; }
         public ParticleEffect Effect { get; private set; }
     }
 
