@@ -294,10 +294,10 @@ namespace PastRoller.Managers
 
             // FastFrustum is built once per call and tested against each entity's box. The filter
             // runs only for entities that pass the bounds test.
-            FastFrustum b = new FastFrustum(worldbounds);
+            FastFrustum frustum = new FastFrustum(worldbounds);
             foreach (SceneEntity sceneEntity in _sceneEntities.AsReadOnly())
             {
-                if (b.Intersects(sceneEntity.WorldBoundingBox) && ApplyObjectFilter(sceneEntity, objectfilter))
+                if (frustum.Intersects(sceneEntity.WorldBoundingBox) && ApplyObjectFilter(sceneEntity, objectfilter))
                 {
                     foundobjects.Add(sceneEntity);
                 }
